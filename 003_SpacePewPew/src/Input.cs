@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using SharpDX;
 using SpacePewPew.Native;
+using Vector2 = System.Numerics.Vector2;
 
 namespace SpacePewPew;
 

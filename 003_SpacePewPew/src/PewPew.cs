@@ -795,7 +795,7 @@ public sealed partial class PewPew
             }
 
             // Run any collisions.
-            var collidedObjects = CollisionSystem.Scan(currentMap.AabbColliders, CurrentCamera.ViewSize.ToVector2());
+            var collidedObjects = CollisionSystem.Scan(currentMap.AabbColliders, CurrentCamera.ViewSize.ToVector2(), false);
 
             if (collidedObjects.Count > 0)
             {

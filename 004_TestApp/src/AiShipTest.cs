@@ -65,9 +65,9 @@ public class AiShipTest : CodeBehindComponent
         // chosen target below.
         Ship newTarget = _combatBehaviors.UpdateEvade();
 
-        // Charge makes the ship drop its target and flee, yet a ship returned by UpdateEvade still
+        // Fleeing makes the ship drop its target and flee, yet a ship returned by UpdateEvade still
         // becomes the target below.
-        if (_combatBehaviors.AiState == AiState.Charge)
+        if (_combatBehaviors.AiState == AiState.Fleeing)
         {
             _target = null;
             _combatBehaviors.Flee(18.5f);
@@ -98,9 +98,9 @@ public class AiShipTest : CodeBehindComponent
 
         if (!_isInCombat && !_isProtecting)
         {
-            if (_combatBehaviors.AiState == AiState.Active)
+            if (_combatBehaviors.AiState == AiState.Nothing)
             {
-                // The mission advances only when idle, out of combat and in the Active state.
+                // The mission advances only when idle, out of combat and in the Nothing state.
                 _missionState?.Progress(_shipBehaviors, _combatBehaviors);
             }
         }
@@ -124,14 +124,14 @@ public class AiShipTest : CodeBehindComponent
         // Only visible, uncloaked ships of the same faction trigger this evasion, and only during
         // combat and when not already evading.
         if (_isInCombat && collidee is Ship { Status.IsCloaked: false, IsVisible: true } enemyShip &&
-            _combatBehaviors.AiState != AiState.Evade &&
+            _combatBehaviors.AiState != AiState.Evading &&
             enemyShip.Status.Faction == _ship.Status.Faction)
         {
             // Duration is the time to reach top speed, halved. For example max velocity 10,
             // current speed 4, max acceleration 3 gives (10-4)/3*0.5 = 1 second.
             _combatBehaviors.BeginEvade((_ship.ShipConfiguration.MaxVelocitySpec - _engine.CurrentSpeed) /
                                         _ship.ShipConfiguration.MaxAccelSpec * 0.5f,
-                                        enemyShip);
+                                        enemyShip, false);
         }
         else if (collidee is SpriteEntity sprite &&
                  GetCode<BulletBehaviorComponent>(sprite) is BulletBehaviorComponent bullet &&

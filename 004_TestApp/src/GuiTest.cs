@@ -138,7 +138,7 @@ namespace TestApp {
 
                     GorgonColor color = faction switch {
                         ShipFaction.Good => item.Status.IsCloaked ? GorgonColor.DarkGreen : GorgonColor.GreenPure,
-                        ShipFaction.Evil => GorgonColor.RedPure,
+                        ShipFaction.Bad => GorgonColor.RedPure,
                         _ => GorgonColor.YellowPure
                     };
 
@@ -287,14 +287,14 @@ namespace TestApp {
                 _fx.Render(rt.GetShaderResourceView(), rt2);
                 Engine!.Blit(scene!, output);
                 DrawHealthBars(output, renderer);
-                Engine!.Blit(rt2.GetShaderResourceView(), output, new GorgonColor(GorgonColor.White, 0.5f), BlendModes.Additive);
+                Engine!.Blit(rt2.GetShaderResourceView(), output, new GorgonColor(GorgonColor.White, 0.5f), BlendModes.AdditiveBlend);
             } else {
                 DrawHealthBars(output, renderer);
             }
 
             // The unbloomed GUI layer is composited with reverse blending in both paths. The
             // targets are returned only after their last read.
-            Engine!.Blit(rt.GetShaderResourceView(), output, blendState: BlendModes.NormalReverse);
+            Engine!.Blit(rt.GetShaderResourceView(), output, blendMode: BlendModes.NormalReverse);
             Engine!.ReturnRenderTarget(rt2);
             Engine!.ReturnRenderTarget(rt);
             // Rebinds the output without the stencil for the pause banner.

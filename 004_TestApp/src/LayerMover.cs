@@ -153,7 +153,7 @@ public class LayerMover(MapLayer entity, CodeBehindData data)
             return;
         }
 
-        if (_shipEngine.Warp == WarpState.In)
+        if (_shipEngine.Warp == WarpState.AtWarp)
         {
             var interpolant = 0.0f;
 

@@ -9,6 +9,7 @@ using SpacePewPew;
 using SpacePewPew.Renderers;
 using Rectangle = SharpDX.Rectangle;
 using RectangleF = SharpDX.RectangleF;
+using Vector2 = System.Numerics.Vector2;
 
 namespace TestApp;
 

@@ -51,7 +51,7 @@ public class ShipTestCode
         Vector2 windowCoords = new((Input.MousePosition.X - Engine.OutputRegion.X) * (Engine.CurrentCamera.ViewSize.Width / (float)Engine.OutputRegion.Width),
                                     (Input.MousePosition.Y - Engine.OutputRegion.Y) * (Engine.CurrentCamera.ViewSize.Height / (float)Engine.OutputRegion.Height));
         Vector2 tempCoords = Engine.ToWindow(new Vector2(windowCoords.X, windowCoords.Y));
-        windowCoords = Engine.CurrentCamera.Unproject(tempCoords.ToVector3()).ToVector2();
+        windowCoords = Engine.CurrentCamera.Unproject(tempCoords.ToVector3(), 1).ToVector2();
         // The floating origin's accumulated distance is taken off so that spawned ships and the
         // debug readout use map coordinates rather than view coordinates.
         _mousePos = new Vector2(windowCoords.X - FloatingOrigin.Distance.X, windowCoords.Y - FloatingOrigin.Distance.Y);
@@ -77,7 +77,7 @@ public class ShipTestCode
             Ship template;
             float angle;
             string name;
-            ShipFaction faction = ShipFaction.Enemy;
+            ShipFaction faction = ShipFaction.Bad;
 
             if (Input.IsKeyPressed(Keys.ControlKey))
             {
@@ -89,7 +89,7 @@ public class ShipTestCode
             {
                 if (Input.IsKeyPressed(Keys.LShiftKey))
                 {
-                    faction = ShipFaction.Player;
+                    faction = ShipFaction.Good;
                 }
 
                 template = CurrentMap.Ships[1];
@@ -248,13 +248,13 @@ public class ShipTestCode
         {
             // Zero means different things by warp state: outside warp it stops the sublight speed,
             // in warp it drops the target warp factor, and any other state ignores it.
-            if (_shipEngine.Warp is WarpState.None)
+            if (_shipEngine.Warp is WarpState.NotAtWarp)
             {
                 _shipEngine.TargetSpeed = 0;
                 return;
             }
 
-            if (_shipEngine.Warp is WarpState.Warp)
+            if (_shipEngine.Warp is WarpState.AtWarp)
             {
                 _shipEngine.TargetWarpFactor = 0;
             }
@@ -337,9 +337,9 @@ public class ShipTestCode
         {
             Engine.DisplayQuality = Engine.DisplayQuality switch
             {
-                Quality.Highest => Quality.Medium,
-                Quality.Medium => Quality.Lowest,
-                _ => Quality.Highest,
+                Quality.High => Quality.Medium,
+                Quality.Medium => Quality.Low,
+                _ => Quality.High,
             };
         }
 
@@ -351,7 +351,7 @@ public class ShipTestCode
         }
 
         // Manual heading and throttle keys are ignored while any warp state is active.
-        if (_shipEngine.Warp != WarpState.None)
+        if (_shipEngine.Warp != WarpState.NotAtWarp)
         {
             return;
         }

@@ -8,37 +8,6 @@ using System.Numerics;
 namespace SpacePewPew.Ai;
 
 /// <summary>
-/// Enumeration of behaviors for ship combat ai.
-/// </summary>
-public enum AiState
-{
-    /// <summary>
-    /// Nothing to do.
-    /// </summary>
-    Nothing,
-    /// <summary>
-    /// Face the target.
-    /// </summary>                                                           
-    FaceTarget,
-    /// <summary>                                                           
-    /// Go toward the target.
-    /// </summary>                                                           
-    GotoTarget,
-    /// <summary>                                                           
-    /// Ship is evading weapons fire.
-    /// </summary>                                                           
-    Evading,
-    /// <summary>                                                           
-    /// Ship is evading without shooting.
-    /// </summary>                                                           
-    EvadingNoShooting,
-    /// <summary>                                                           
-    /// Ship is fleeing any hostiles ships.
-    /// </summary>                                                           
-    Fleeing
-}
-
-/// <summary>
 /// A behavior for AI ship combat AI.
 /// </summary>
 /// <param name="standardBehaviors">The standard ship behaviors for this combat behavior.</param>
@@ -210,7 +179,7 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
         }
 
         // Detect the opposite faction
-        IReadOnlyList<Ship> detectedShips = DetectFaction(_standard.Ship.Status.Faction == ShipFaction.Player ? ShipFaction.Enemy : ShipFaction.Player, maxRange, ships);
+        IReadOnlyList<Ship> detectedShips = DetectFaction(_standard.Ship.Status.Faction == ShipFaction.Good ? ShipFaction.Bad : ShipFaction.Good, maxRange, ships);
 
         // Nothing detected.
         if (detectedShips.Count == 0)

@@ -72,13 +72,13 @@ public class Camera
 
 	private readonly List<RenderQueue> _queues = new();
 
-	[MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
+	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public Vector4 Project(Vector3 unprojected, int parallax) =>
 		new(ViewSize.Width * (1.0f + ((unprojected.X - Transform.Position.X) * Transform.Scale.X / parallax)) * 0.5f,
 			ViewSize.Height * (1.0f + ((unprojected.Y - Transform.Position.Y) * AspectRatio * Transform.Scale.Y / parallax)) * 0.5f,
 			unprojected.Z, 1);
 
-	[MethodImpl(MethodImplOptions.AggressiveInlining | MethodImplOptions.AggressiveOptimization)]
+	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public Vector4 Unproject(Vector3 projected, int parallax) =>
 		new((((2 * projected.X / ViewSize.Width) - 1) * parallax / Transform.Scale.X) + Transform.Position.X,
 		   (((2 * projected.Y / ViewSize.Height - 1) * parallax / Transform.Scale.Y) + Transform.Position.Y) / AspectRatio,

@@ -35,7 +35,7 @@ public interface IAabbEntity
     /// <summary>
     /// Property to return the custom data for an entity.
     /// </summary>
-    List<(string name, object data)> Data
+    List<(string Type, object Value)> Data
     {
         // A list, not a dictionary, so duplicate names are allowed and lookups go through it in
         // order.

@@ -20,5 +20,7 @@ public enum BlendModes
     /// <summary>
     /// Additive blending.
     /// </summary>
-    AdditiveBlend = 3
+    AdditiveBlend = 3,
+    NormalReverse = 4,
+    MaskAdd = 5
 }

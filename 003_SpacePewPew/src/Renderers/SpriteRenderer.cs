@@ -8,14 +8,6 @@ using SpacePewPew.Effects;
 namespace SpacePewPew.Renderers;
 
 /// <summary>
-/// Meta data used for rendering in a specific queue.
-/// </summary>
-/// <param name="Target">The target for the queue.</param>
-/// <param name="Queue">The queue to rendered.</param>
-/// <param name="Index">The index of the queue in the render queue target list.</param>
-internal readonly record struct RenderQueueTarget(GorgonTextureRenderTarget2DView Target, RenderQueue Queue, int Index);
-
-/// <summary>
 /// An object that can render a list of <see cref="SpriteComponent"/> into a render target.
 /// </summary>
 /// <param name="renderer">The sprite renderer to use.</param>
