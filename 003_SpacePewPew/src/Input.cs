@@ -128,8 +128,8 @@ public class Input : IDisposable
         _control = window;
         // Dispose detaches this handler so the control does not keep this object alive.
         _control.MouseWheel += Control_MouseWheel;
-        _keyList = Enum.GetValues<Keys>();
-        _buttonList = Enum.GetValues<MouseButtons>();
+        _keyList = (Keys[])Enum.GetValues(typeof(Keys));
+        _buttonList = (MouseButtons[])Enum.GetValues(typeof(MouseButtons));
     }
     
     public void Dispose() => _control.MouseWheel -= Control_MouseWheel;

@@ -1048,7 +1048,7 @@ public sealed partial class PewPew
             var outputRegion = new DXRectangle(0, 0, item.ViewSize.Width, item.ViewSize.Height);
 
             ProcessEntityTransforms(item, _currentMap.Map);
-            ReadOnlySpan<SpriteComponent> culled = _culler.Cull(outputRegion, _currentMap.Map.SpriteComponents);
+            Span<SpriteComponent> culled = _culler.Cull(outputRegion, _currentMap.Map.SpriteComponents);
             // The queue targets may be rebuilt here when a camera's queues have changed. That is
             // why they are fetched after Begin and before UpdateQueues.
             IReadOnlyList<RenderQueueTarget> queueTargets = GetQueueTargets(queueCamTarget, _currentMap.Map);
@@ -1066,7 +1066,7 @@ public sealed partial class PewPew
         _graphics.SetRenderTarget(camTarget.Target);
 
         ProcessEntityTransforms(CurrentCamera, _currentMap.Map);
-        ReadOnlySpan<SpriteComponent> culledSprites = _culler.Cull(rect, _currentMap.Map.SpriteComponents);
+        Span<SpriteComponent> culledSprites = _culler.Cull(rect, _currentMap.Map.SpriteComponents);
         IReadOnlyList<RenderQueueTarget> targets = GetQueueTargets(camTarget, _currentMap.Map);
         RenderQueueUpdater.UpdateQueues(_currentMap.Map, targets, culledSprites);
         RenderDepthOnly(_currentMap.Map, camTarget);

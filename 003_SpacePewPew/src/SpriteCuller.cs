@@ -44,7 +44,7 @@ class SpriteCuller :
     /// The returned span points into the pooled array and is only valid until the next call to Cull
     /// or Dispose.
     /// </summary>
-    public ReadOnlySpan<SpriteComponent> Cull(SharpDX.Rectangle screenRegion,
+    public Span<SpriteComponent> Cull(SharpDX.Rectangle screenRegion,
        IReadOnlyList<SpriteComponent> sprites)
     {
         // Camera screen dimensions is empty. This means nothing will be

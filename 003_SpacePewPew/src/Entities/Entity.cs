@@ -348,6 +348,14 @@ public abstract class Entity
     protected abstract Entity OnClone(string name);
 
     /// <summary>
+    /// Function to return the first code module of a type on this entity.
+    /// </summary>
+    /// <typeparam name="T">The type of module to retrieve.</typeparam>
+    /// <returns>The code module instance, or NULL if it doesn't exist.</returns>
+    public T? GetCode<T>()
+        where T : CodeBehindComponent => Code.OfType<T>().FirstOrDefault();
+
+    /// <summary>
     /// Function to determine if the entity is a descendant of the current entity.
     /// </summary>
     /// <param name="descendant">The entity to evaluate.</param>

@@ -117,7 +117,7 @@ internal static class RenderQueueUpdater
     /// <param name="queue">The queue to populate.</param>
     /// <param name="depthQueue">The queu that stores the layer renderable data for depth only rendering.</param>
     /// <param name="sprites">The sprites to filter through.</param>
-    private static void PopulateQueueSprites(RenderQueue queue, RenderQueue depthQueue, ReadOnlySpan<SpriteComponent> sprites)
+    private static void PopulateQueueSprites(RenderQueue queue, RenderQueue depthQueue, Span<SpriteComponent> sprites)
     {
         int[] spriteIndices = Gorgon.Memory.GorgonArrayPool<int>.SharedTiny.Rent(sprites.Length);
         ulong[] spriteIds = Gorgon.Memory.GorgonArrayPool<ulong>.SharedTiny.Rent(sprites.Length);
@@ -259,7 +259,7 @@ internal static class RenderQueueUpdater
     /// <param name="map">The map to pull data from.</param>
     /// <param name="queues">The list of queues to update.</param>
     /// <param name="spriteComponents">A collection of sprite components from the component manager.</param>
-    public static void UpdateQueues(Map map, IReadOnlyList<RenderQueueTarget> queues, ReadOnlySpan<SpriteComponent> spriteComponents)
+    public static void UpdateQueues(Map map, IReadOnlyList<RenderQueueTarget> queues, Span<SpriteComponent> spriteComponents)
     {
         // The depth sprite list must be emptied before the loop, because PopulateQueueSprites
         // appends to it for every queue.

@@ -1,0 +1,36 @@
+using Newtonsoft.Json;
+
+namespace SpacePewPew.Mapping.Data;
+
+/// <summary>
+/// Serialized data for an entity made of a single sprite.
+/// </summary>
+[JsonObject(MemberSerialization.OptIn)]
+public class SpriteEntityData
+    : EntityData
+{
+    [JsonProperty(Required = Required.Always)]
+    public SpriteComponentData Sprite { get; set; } = new();
+
+    [JsonProperty(Required = Required.DisallowNull)]
+    public SpriteAnimationData[] Animations { get; set; } = [];
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="SpriteEntityData"/> class.
+    /// </summary>
+    /// <param name="other">The data to clone.</param>
+    public SpriteEntityData(SpriteEntityData other)
+        : base(other)
+    {
+        Sprite = new SpriteComponentData(other.Sprite);
+        Animations = other.Animations.Select(item => new SpriteAnimationData(item)).ToArray();
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="SpriteEntityData"/> class.
+    /// </summary>
+    [JsonConstructor]
+    public SpriteEntityData()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Part of the stand-in for the graphics library: the pixel/buffer formats the callers name.
+namespace Gorgon.Graphics;
+
+public enum BufferFormat
+{
+    Unknown = 0,
+    R8G8B8A8_UNorm,
+    B8G8R8A8_UNorm,
+    R16G16B16A16_Float,
+    D24_UNorm_S8_UInt,
+    D32_Float
+}
