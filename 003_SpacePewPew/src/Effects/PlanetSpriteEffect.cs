@@ -72,14 +72,14 @@ public class PlanetSpriteEffect
             RotationAngle = new Vector2(rotation.X.ToRadians(), rotation.Y.ToRadians())
         });
 
-        // Only the depth pass writes depth; colour passes read it.
-        if (batchState.DepthStencilState == GorgonDepthStencilState.DepthLessEqualEnabled)
+        // The depth-only pass is the one whose colour writes are masked to alpha.
+        if (batchState.BlendState?.WriteMask == WriteMask.Alpha)
         {
             _shader.BeginDepthOnly(batchState.DepthStencilState);
         }
         else if (DiffuseOnly)
         {
-            _shader.BeginDiffuseSphere(null, batchState.DepthStencilState);
+            _shader.BeginDiffuseSphere(batchState.BlendState, batchState.DepthStencilState);
         }
         else
         {

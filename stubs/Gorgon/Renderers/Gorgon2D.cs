@@ -59,11 +59,13 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
 
     public DX.RectangleF MeasureSprite(GorgonSprite sprite)
     {
-        PointF[] corners = GetCorners(sprite);
-        float minX = corners.Min(p => p.X);
-        float minY = corners.Min(p => p.Y);
+        PointF[] c = GetCorners(sprite);
+        float minX = MathF.Min(MathF.Min(c[0].X, c[1].X), MathF.Min(c[2].X, c[3].X));
+        float minY = MathF.Min(MathF.Min(c[0].Y, c[1].Y), MathF.Min(c[2].Y, c[3].Y));
+        float maxX = MathF.Max(MathF.Max(c[0].X, c[1].X), MathF.Max(c[2].X, c[3].X));
+        float maxY = MathF.Max(MathF.Max(c[0].Y, c[1].Y), MathF.Max(c[2].Y, c[3].Y));
 
-        return new DX.RectangleF(minX, minY, corners.Max(p => p.X) - minX, corners.Max(p => p.Y) - minY);
+        return new DX.RectangleF(minX, minY, maxX - minX, maxY - minY);
     }
 
     public IGorgon2DDrawingFluent Begin(Gorgon2DBatchState? batchState = null)
@@ -75,7 +77,6 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
         if (Graphics.RenderTargets[0] is GorgonRenderTargetView target)
         {
             _canvas = System.Drawing.Graphics.FromImage(target.Bitmap);
-            _canvas.SetClip(new Rectangle(0, 0, target.Width, target.Height));
         }
 
         return this;

@@ -8,7 +8,7 @@ public sealed record Gorgon2DBatchState
 {
     internal static readonly Gorgon2DBatchState Default = new();
     public static readonly Gorgon2DBatchState NoBlend = new() { BlendState = null };
-    public static readonly Gorgon2DBatchState AdditiveBlend = new() { Additive = true };
+    public static readonly Gorgon2DBatchState AdditiveBlend = new();
     public static readonly Gorgon2DBatchState PremultipliedBlend = new() { BlendState = GorgonBlendState.Premultiplied };
     public static readonly Gorgon2DBatchState PremultipliedBlendAlphaOverwrite = PremultipliedBlend with { BlendState = GorgonBlendState.Premultiplied with { WriteMask = WriteMask.Red | WriteMask.Green | WriteMask.Blue } };
     public static readonly Gorgon2DBatchState DepthEnabled = new() { DepthStencilState = GorgonDepthStencilState.DepthLessEqualEnabled };
@@ -21,8 +21,7 @@ public sealed record Gorgon2DBatchState
     public static readonly Gorgon2DBatchState DepthReadPremultipliedBlend = PremultipliedBlend with { DepthStencilState = GorgonDepthStencilState.DepthLessEqualEnabledNoWrite };
 
     public GorgonDepthStencilState DepthStencilState { get; init; } = GorgonDepthStencilState.Default;
-    internal GorgonBlendState? BlendState { get; init; } = GorgonBlendState.Default;
-    internal bool Additive { get; init; }
+    public GorgonBlendState? BlendState { get; internal init; } = GorgonBlendState.Default;
     internal int StencilReference { get; init; }
     internal Gorgon2DShaderState<GorgonPixelShader>? PixelShaderState { get; init; }
     internal Gorgon2DShaderState<GorgonVertexShader>? VertexShaderState { get; init; }
@@ -53,7 +52,7 @@ public sealed class Gorgon2DBatchStateBuilder
 
     public Gorgon2DBatchStateBuilder BlendState(GorgonBlendState? state)
     {
-        _state = _state with { BlendState = state ?? GorgonBlendState.Default, Additive = false };
+        _state = _state with { BlendState = state ?? GorgonBlendState.Default };
         return this;
     }
 

@@ -7,7 +7,6 @@ namespace Gorgon.Renderers;
 
 public interface IGorgon2DCompositorPass
 {
-    string Name { get; }
     bool Enabled { get; set; }
 }
 

@@ -37,6 +37,11 @@ public sealed class Gorgon2DGBuffer(Gorgon2D renderer, int width, int height) : 
 
     public void Resize(int width, int height)
     {
+        if ((width == _width) && (height == _height))
+        {
+            return;
+        }
+
         _width = width;
         _height = height;
 

@@ -46,18 +46,18 @@ public sealed class GorgonGraphics : IDisposable
 {
     private readonly GorgonRenderTargetView?[] _renderTargets = new GorgonRenderTargetView?[8];
     private readonly List<object> _resources = [];
+    private readonly IGorgonLog _log;
 
     public static bool IsDebugEnabled { get; set; }
 
     public IGorgonVideoAdapterInfo VideoAdapter { get; }
-    public IGorgonLog Log { get; }
     public IReadOnlyList<GorgonRenderTargetView?> RenderTargets => _renderTargets;
     public GorgonDepthStencil2DView? DepthStencilView { get; private set; }
     public SharpDX.Rectangle ScissorRect { get; private set; }
     public GorgonGraphicsStatistics Statistics { get; } = new();
     public GorgonRenderTargetFactory TemporaryTargets { get; }
 
-    public static IReadOnlyList<IGorgonVideoAdapterInfo> EnumerateAdapters(bool includeSoftwareDevice = false, IGorgonLog? log = null) => [new VideoAdapterInfo()];
+    public static IReadOnlyList<IGorgonVideoAdapterInfo> EnumerateAdapters(bool includeSoftwareDevice = false) => [new VideoAdapterInfo()];
 
     public void SetRenderTarget(GorgonRenderTargetView? target, GorgonDepthStencil2DView? depthStencil = null)
     {
@@ -110,7 +110,7 @@ public sealed class GorgonGraphics : IDisposable
     public GorgonGraphics(IGorgonVideoAdapterInfo adapter, IGorgonLog? log = null)
     {
         VideoAdapter = adapter;
-        Log = log ?? GorgonLog.NullLog;
+        _log = log ?? GorgonLog.NullLog;
         TemporaryTargets = new GorgonRenderTargetFactory(this);
         string featureSet = adapter.FeatureSet switch
         {
@@ -118,7 +118,7 @@ public sealed class GorgonGraphics : IDisposable
             FeatureSet.Level_12_1 => Resources.GORGFX_TEXT_FEATURE_SET_121,
             _ => Resources.GORGFX_TEXT_FEATURE_SET_UNKNOWN
         };
-        Log.Print($"Graphics created on '{adapter.Name}', {featureSet}.", LoggingLevel.Simple);
+        _log.Print($"Graphics created on '{adapter.Name}', {featureSet}.", LoggingLevel.Simple);
     }
 }
 

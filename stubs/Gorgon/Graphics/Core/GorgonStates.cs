@@ -60,7 +60,7 @@ public sealed record GorgonBlendState
     public static readonly GorgonBlendState Premultiplied = new() { Premultiply = true };
 
     internal bool Premultiply { get; init; }
-    internal WriteMask WriteMask { get; init; } = WriteMask.All;
+    public WriteMask WriteMask { get; internal init; } = WriteMask.All;
 }
 
 public sealed class GorgonBlendStateBuilder
