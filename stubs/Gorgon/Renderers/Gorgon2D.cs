@@ -96,7 +96,7 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
     }
 
     // Draws the texture region onto the parallelogram given by its upper left, upper right and lower left corners, or fills it with the colour.
-    private void Paint(PointF[] corners, GorgonColor color, GorgonTexture2DView? texture, DX.RectangleF region)
+    private void Paint(PointF[] corners, GorgonColor color, GorgonTexture2DView? texture, DX.RectangleF region, GorgonSamplerState? sampler = null)
     {
         ++Graphics.Statistics.DrawCallCount;
 
@@ -121,6 +121,19 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
 
         var sourceRect = new System.Drawing.RectangleF(region.X * source.Width, region.Y * source.Height, region.Width * source.Width, region.Height * source.Height);
 
+        if (sampler == GorgonSamplerState.Wrapping)
+        {
+            // A wrapping sampler tiles the texture: map the region's pixels onto the corners.
+            float m11 = (corners[1].X - corners[0].X) / sourceRect.Width, m12 = (corners[1].Y - corners[0].Y) / sourceRect.Width;
+            float m21 = (corners[2].X - corners[0].X) / sourceRect.Height, m22 = (corners[2].Y - corners[0].Y) / sourceRect.Height;
+            using var brush = new TextureBrush(source, System.Drawing.Drawing2D.WrapMode.Tile);
+            brush.Transform = new System.Drawing.Drawing2D.Matrix(m11, m12, m21, m22,
+                                                                  corners[0].X - (m11 * sourceRect.X) - (m21 * sourceRect.Y),
+                                                                  corners[0].Y - (m12 * sourceRect.X) - (m22 * sourceRect.Y));
+            _canvas.FillPolygon(brush, [corners[0], corners[1], corners[3], corners[2]]);
+            return;
+        }
+
         if ((color.Red >= 1) && (color.Green >= 1) && (color.Blue >= 1) && (color.Alpha >= 1))
         {
             _canvas.DrawImage(source, [corners[0], corners[1], corners[2]], sourceRect, GraphicsUnit.Pixel);
@@ -137,13 +150,13 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
 
     public IGorgon2DDrawingFluent DrawSprite(GorgonSprite sprite)
     {
-        Paint(GetCorners(sprite), sprite.Color, sprite.Texture, sprite.TextureRegion);
+        Paint(GetCorners(sprite), sprite.Color, sprite.Texture, sprite.TextureRegion, sprite.TextureSampler);
         return this;
     }
 
     public IGorgon2DDrawingFluent DrawFilledRectangle(DX.RectangleF region, GorgonColor color, GorgonTexture2DView? texture = null, DX.RectangleF? textureRegion = null, int textureArrayIndex = 0, GorgonSamplerState? textureSampler = null, float depth = 0)
     {
-        Paint(GetCorners(region), color, texture, textureRegion ?? new DX.RectangleF(0, 0, 1, 1));
+        Paint(GetCorners(region), color, texture, textureRegion ?? new DX.RectangleF(0, 0, 1, 1), textureSampler);
         return this;
     }
 
