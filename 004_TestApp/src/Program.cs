@@ -225,10 +225,10 @@ internal static class Program
         {
             // Pending window messages are processed before the handlers are detached.
             Application.DoEvents();
-            _mainWindow.Deactivate -= MainWindow_Deactivate;
-            _mainWindow.FormClosing -= MainWindow_FormClosing;
-            _mainWindow.Activated -= MainWindow_Activated;
-            _mainWindow.Load -= MainWindow_Load;
+            _mainWindow?.Deactivate -= MainWindow_Deactivate;
+            _mainWindow?.FormClosing -= MainWindow_FormClosing;
+            _mainWindow?.Activated -= MainWindow_Activated;
+            _mainWindow?.Load -= MainWindow_Load;
 
             // The game and renderer are released before the graphics object they are built on. The
             // plug-in cache goes last.
