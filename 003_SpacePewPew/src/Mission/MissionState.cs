@@ -145,6 +145,7 @@ public class MissionState(Ship entity)
                 break;
             case MissionAiState.StopWaiting:
                 standard.StopWaiting();
+                _index++;
                 break;
         }
     }

@@ -23,6 +23,7 @@ public abstract class Gorgon2DEffect : IDisposable
     private (GorgonBlendState? Blend, GorgonDepthStencilState? Depth, GorgonRasterState? Raster)? _states;
     private bool _statesChanged;
     private (int Width, int Height)? _outputSize;
+    private GorgonRenderTargetView? _previousTarget;
 
     public string Name { get; }
     public Gorgon2D Renderer { get; }
@@ -68,6 +69,7 @@ public abstract class Gorgon2DEffect : IDisposable
         bool sizeChanged = _outputSize != (output.Width, output.Height);
         _outputSize = (output.Width, output.Height);
         OnBeforeRender(output, sizeChanged);
+        _previousTarget = Graphics.RenderTargets[0];
 
         if (Graphics.RenderTargets[0] != output)
         {
@@ -85,7 +87,16 @@ public abstract class Gorgon2DEffect : IDisposable
 
     protected void EndPass(int passIndex, GorgonRenderTargetView? output) => Renderer.End();
 
-    protected void EndRender(GorgonRenderTargetView? output) => OnAfterRender(output!);
+    // The target bound before BeginRender is bound again.
+    protected void EndRender(GorgonRenderTargetView? output)
+    {
+        OnAfterRender(output!);
+
+        if (Graphics.RenderTargets[0] != _previousTarget)
+        {
+            Graphics.SetRenderTarget(_previousTarget, Graphics.DepthStencilView);
+        }
+    }
 
     protected virtual void Dispose(bool disposing)
     {
