@@ -211,7 +211,7 @@ public class CollisionSystem
             }
 
             // Ensure that the 2 projections overlap.
-            if ((((a1 < b2) && (a1 > b1)) || ((b1 < a2) && (b1 > a1))))
+            if ((((a1 < b2) && (a1 >= b1)) || ((b1 < a2) && (b1 >= a1))))
             {
                 // Calculate how far they overlap.
                 float distance = a2.Min(b2) - a1.Max(b1);

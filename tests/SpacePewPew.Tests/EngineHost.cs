@@ -1,0 +1,210 @@
+// In-process engine host, joined as 004_TestApp/src/Program.cs joins it (plain Form in place of FormMain).
+//   using var host = EngineHost.Start();          // boot, load /TestMap.spacePpMap, then Attach()
+//   host.RunUntil(() => cond, maxFrames);          // frames through GorgonApplication.Run + PewPew.Run's Idle; true if cond held
+//   host.Map, host.PewPew, host.Provider, host.Loader, host.FileSystem, host.Renderer, host.Input, host.Frames
+//   host.Ship("Player"), host.Code<EngineComponent>("Player"), host.Modules<T>() (code modules by type)
+//   host.Keys("keydown w sleep 1 keyup w")         // xdotool in the background; Dispose ends it and releases the key after "keydown"
+//   host.StopAi()                                  // disables the AI scripts, so no ship but the player moves or shoots
+// EngineHost.Await(() => task) runs an engine task as the program's Load handler does: on the UI thread, pumping messages.
+// EngineHost.Start(attach: false) stops after the map load; host.Attach() then runs SetMode (appsettings Resolution) and SetMap.
+using System.Diagnostics;
+using System.Threading;
+using System.Windows.Forms;
+using Gorgon.Graphics;
+using Gorgon.Graphics.Core;
+using Gorgon.IO;
+using Gorgon.IO.Providers;
+using Gorgon.PlugIns;
+using Gorgon.Renderers;
+using Gorgon.Timing;
+using Gorgon.UI;
+using Newtonsoft.Json;
+using SpacePewPew.Components.Code;
+using SpacePewPew.Entities;
+using SpacePewPew.Mapping;
+using SpacePewPew.Mapping.IO;
+using SpacePewPew.Mapping.Resources;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SpacePewPew.Tests;
+
+public sealed class EngineHost : IDisposable
+{
+    private readonly List<(Process Process, string Args)> _keys = [];
+    private bool _disposed;
+
+    public static string OutDir => AppDomain.CurrentDomain.BaseDirectory;
+
+    public Form Form { get; } = new() { Text = "EngineHost" };
+    public GorgonMefPlugInCache PlugIns { get; } = new(GorgonApplication.Log);
+    public IGorgonFileSystemProvider FileSystemProvider { get; private set; } = null!;
+    public IGorgonFileSystem FileSystem { get; private set; } = null!;
+    public GorgonGraphics Graphics { get; private set; } = null!;
+    public Gorgon2D Renderer { get; private set; } = null!;
+    public Input Input { get; private set; } = null!;
+    public PewPew PewPew { get; private set; } = null!;
+    public VfsMapLoader Loader { get; private set; } = null!;
+    public MapProvider Provider { get; private set; } = null!;
+    public Map Map { get; private set; } = null!;
+    public IMapResources Resources { get; private set; } = null!;
+    public int Frames { get; private set; }
+
+    public Ship Ship(string name) => Map.Ships.First(item => item.Name == name);
+
+    public T Code<T>(string entityName) where T : CodeBehindComponent => Map.Entities.First(item => item.Name == entityName).GetCode<T>()!;
+
+    public IEnumerable<T> Modules<T>() where T : CodeBehindComponent => Map.Entities.SelectMany(item => item.Code).OfType<T>();
+
+    public void StopAi()
+    {
+        foreach (CodeBehindComponent module in Modules<CodeBehindComponent>().Where(item => item is TestApp.AiShipTest or TestApp.AiShipTest2))
+        {
+            module.IsEnabled = false;
+        }
+    }
+
+    public static EngineHost Start(bool attach = true)
+    {
+        var host = new EngineHost();
+        try
+        {
+            host.Boot();
+            if (attach)
+            {
+                host.Attach();
+            }
+        }
+        catch
+        {
+            host.Dispose();
+            throw;
+        }
+        return host;
+    }
+
+    private void Boot()
+    {
+        GorgonTiming.TimeScale = 1.0f;
+        Form.CreateControl();
+        // Frames run through GorgonApplication.Run, which closes its form at the end; the host keeps it for the next run.
+        Form.FormClosing += (_, e) => e.Cancel = !_disposed;
+
+        var factory = new GorgonFileSystemProviderFactory(PlugIns, GorgonApplication.Log);
+        FileSystemProvider = factory.CreateProvider(Path.Combine(OutDir, "plugins", "Gorgon.FileSystem.GorPack.dll"), "Gorgon.IO.GorPack.GorPackProvider");
+        FileSystem = new GorgonFileSystem(FileSystemProvider, GorgonApplication.Log);
+        FileSystem.Mount(Path.Combine(OutDir, "Data"));
+
+        IGorgonVideoAdapterInfo adapter = GorgonGraphics.EnumerateAdapters(false).OrderByDescending(item => item.FeatureSet).First();
+        Graphics = new GorgonGraphics(adapter, log: GorgonApplication.Log);
+        Renderer = new Gorgon2D(Graphics);
+        Input = new Input(Form);
+        PewPew = new PewPew(Form, Renderer, Input);
+
+        Loader = new VfsMapLoader(FileSystem, Renderer);
+        Provider = new MapProvider(Renderer, Loader);
+        (Map, Resources) = Await(() => Provider.LoadAsync("/TestMap.spacePpMap"));
+    }
+
+    /// <summary>Runs an engine task under the Windows Forms context, as the program's Load handler does, and waits for it.</summary>
+    public static T Await<T>(Func<Task<T>> start)
+    {
+        SynchronizationContext? previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        try
+        {
+            Task<T> task = start();
+            while (!task.IsCompleted)
+            {
+                Application.DoEvents();
+                Thread.Sleep(1);
+            }
+            return task.GetAwaiter().GetResult();
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+        }
+    }
+
+    public void Attach()
+    {
+        TestApp.Config config = JsonConvert.DeserializeObject<TestApp.Config>(File.ReadAllText(Path.Combine(OutDir, "appsettings.json")))!;
+        var mode = new GorgonVideoMode(config.Resolution.Width, config.Resolution.Height, BufferFormat.R8G8B8A8_UNorm);
+        PewPew.SetMode(ref mode, false);
+        PewPew.SetMap(Map, Resources);
+    }
+
+    /// <summary>Runs frames until <paramref name="condition"/> holds after a frame, or <paramref name="maxFrames"/> frames ran.</summary>
+    public bool RunUntil(Func<bool> condition, int maxFrames = 600)
+    {
+        PewPew.Run();
+        Func<bool> idle = GorgonApplication.IdleMethod!;
+        int count = 0;
+        bool met = false;
+        GorgonApplication.IdleMethod = () =>
+        {
+            bool result = idle();
+            ++Frames;
+            met = condition();
+            if (!result || met || ++count >= maxFrames)
+            {
+                GorgonApplication.Quit();
+            }
+            return result;
+        };
+
+        SynchronizationContext? context = SynchronizationContext.Current;
+        try
+        {
+            GorgonApplication.Run(Form);
+        }
+        finally
+        {
+            PewPew.Stop();
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+        return met;
+    }
+
+    /// <summary>Runs xdotool with <paramref name="args"/> in the background (e.g. "keydown w sleep 1 keyup w").</summary>
+    public Process Keys(string args)
+    {
+        var process = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false })!;
+        _keys.Add((process, args));
+        return process;
+    }
+
+    public void Dispose()
+    {
+        if (_disposed)
+        {
+            return;
+        }
+        _disposed = true;
+
+        foreach ((Process process, string args) in _keys)
+        {
+            if (!process.HasExited)
+            {
+                process.Kill();
+            }
+            process.WaitForExit();
+            string[] down = args.Split(' ').SkipWhile(item => item != "keydown").Skip(1).Take(1).ToArray();
+            if (down.Length > 0)
+            {
+                Process.Start(new ProcessStartInfo("xdotool", "keyup " + down[0]) { UseShellExecute = false })!.WaitForExit(5000);
+            }
+            process.Dispose();
+        }
+
+        GorgonTiming.TimeScale = 1.0f;
+        PewPew?.Dispose();
+        Resources?.Dispose();
+        Renderer?.Dispose();
+        Input?.Dispose();
+        Graphics?.Dispose();
+        PlugIns.Dispose();
+        Form.Dispose();
+    }
+}
