@@ -140,10 +140,19 @@ public sealed class Gorgon2D : IGorgon2DFluent, IGorgon2DDrawingFluent, IDisposa
             return;
         }
 
+        // The region is copied out first: a colour matrix is applied to the whole of the image it is drawn from.
+        int width = System.Math.Max(1, (int)System.Math.Ceiling(sourceRect.Width)), height = System.Math.Max(1, (int)System.Math.Ceiling(sourceRect.Height));
+        using var regionImage = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+        using (var regionCanvas = System.Drawing.Graphics.FromImage(regionImage))
+        {
+            regionCanvas.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+            regionCanvas.DrawImage(source, new System.Drawing.Rectangle(0, 0, width, height), sourceRect, GraphicsUnit.Pixel);
+        }
+
         var matrix = new ColorMatrix { Matrix00 = color.Red, Matrix11 = color.Green, Matrix22 = color.Blue, Matrix33 = color.Alpha };
         using var attributes = new ImageAttributes();
         attributes.SetColorMatrix(matrix);
-        _canvas.DrawImage(source, [corners[0], corners[1], corners[2]], sourceRect, GraphicsUnit.Pixel, attributes);
+        _canvas.DrawImage(regionImage, [corners[0], corners[1], corners[2]], new System.Drawing.RectangleF(0, 0, width, height), GraphicsUnit.Pixel, attributes);
     }
 
     private static PointF[] GetCorners(DX.RectangleF rect) => [new(rect.Left, rect.Top), new(rect.Right, rect.Top), new(rect.Left, rect.Bottom), new(rect.Right, rect.Bottom)];
