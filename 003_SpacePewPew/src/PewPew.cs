@@ -1573,6 +1573,9 @@ public sealed partial class PewPew
         {
             currentMap.CallShutdown();
         }
+
+        // The camera belonged to the map, so the next map starts on its own main camera.
+        _currentCamera = null!;
     }
 
     /// <summary>Function to set the camera to use with the map.</summary>

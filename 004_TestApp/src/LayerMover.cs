@@ -212,8 +212,11 @@ public class LayerMover(MapLayer entity, CodeBehindData data)
         {
             _dirChroma!.IsEnabled = false;
             _dirChroma.Direction = Vector2.Zero;
-            // Both effects go back to the intensity read at initialization.
+            // Both effects go back to the intensity read at initialization, and the next warp
+            // starts its ramp from 0 again.
             _dirChroma.Intensity = _chroma.Intensity = _chromaBase;
+            _dirChromaStart = 0;
+            _ping = false;
         }
     }
 

@@ -210,6 +210,26 @@ public class AiTests
     }
 
     [Fact]
+    public void LosingTheTargetEndsAnAttackButNotAFlight()
+    {
+        using var host = EngineHost.Start();
+        var defender = new Ai(host, "Defender");
+        Ship player = host.Ship("Player");
+        void Attack(Ship? target) => defender.Combat.AttackEnemies(target, null, host.Map.Ships, defender.Guns);
+
+        defender.Face(-player.Status.Position + (2 * defender.Ship.Status.Position));
+        Attack(player);
+        Assert.Equal(AiState.FaceTarget, defender.Combat.AiState);
+        Attack(null);
+        Assert.Equal(AiState.Nothing, defender.Combat.AiState);
+
+        defender.Ship.Status.HullStrength = defender.Ship.ShipConfiguration.MaxHull * 0.2f;
+        Assert.Null(defender.Combat.UpdateEvade());
+        Attack(null);
+        Assert.Equal(AiState.Fleeing, defender.Combat.AiState);
+    }
+
+    [Fact]
     public void StandardBehaviorsPickShipsFaceTargetsAndPaceTheApproach()
     {
         using var host = EngineHost.Start();

@@ -1,4 +1,5 @@
 using System.Numerics;
+using Gorgon.Renderers;
 using SpacePewPew.Components.Code;
 using SpacePewPew.Entities;
 
@@ -7,7 +8,7 @@ namespace SpacePewPew.Tests;
 public class CollisionTests
 {
     // Moves the defender beside the player (both at the angle given) and scans after a frame has measured them.
-    private static (string[] Broad, Vector2[] Narrow) Place(EngineHost host, float x, float y, float angle)
+    private static (string[] Broad, (Vector2 Mtv, Vector2 Apart)[] Narrow) Place(EngineHost host, float x, float y, float angle)
     {
         Ship player = host.Ship("Player"), defender = host.Ship("Defender");
         defender.Transform.LocalPosition = new Vector3(x, y, 0);
@@ -18,26 +19,29 @@ public class CollisionTests
 
         var view = new Vector2(host.Map.MainCamera.ViewSize.Width, host.Map.MainCamera.ViewSize.Height);
         string[] broad = host.PewPew.CollisionSystem.Scan(host.Map.AabbColliders, view, true).Select(item => $"{item.colliderEntity.Name}-{item.collideeEntity.Name}").ToArray();
-        Vector2[] narrow = host.PewPew.CollisionSystem.Scan(host.Map.AabbColliders, view, false)
-                               .Where(item => item.colliderEntity == defender || item.collideeEntity == defender)
-                               .Select(item => item.minSeperationVector).ToArray();
+        (Vector2, Vector2)[] narrow = host.PewPew.CollisionSystem.Scan(host.Map.AabbColliders, view, false)
+                                          .Where(item => item.colliderEntity == defender || item.collideeEntity == defender)
+                                          .Select(item => (item.minSeperationVector, (item.colliderEntity.Transform.Position - item.collideeEntity.Transform.Position).ToVector2()))
+                                          .ToArray();
         return (broad, narrow);
     }
 
     [Theory]
     [InlineData(0.05f, 0.01f, 0f, true, 0.04375f)]
-    [InlineData(0.05f, 0f, 0f, true, 0.04375f)]
+    [InlineData(-0.05f, 0f, 0f, true, 0.04375f)]
     [InlineData(-0.066f, 0.066f, 45f, true, 0f)]
     [InlineData(0f, 0.08f, 0f, false, 0f)]
     public void ScanFindsTouchingShipsBothWaysByBoxThenByShape(float x, float y, float angle, bool boxes, float overlap)
     {
         using var host = EngineHost.Start();
         host.StopAi();
-        (string[] broad, Vector2[] narrow) = Place(host, x, y, angle);
+        (string[] broad, (Vector2 Mtv, Vector2 Apart)[] narrow) = Place(host, x, y, angle);
 
         Assert.Equal(boxes ? ["Player-Defender", "Defender-Player"] : [], broad.Where(item => item.Contains("Defender")).OrderByDescending(item => item));
         Assert.Equal(overlap > 0 ? 2 : 0, narrow.Length);
-        Assert.All(narrow, mtv => Assert.Equal(overlap, mtv.Length(), 4));
+        // The vector moves the collider out of the collidee, whichever side it touches from.
+        Assert.All(narrow, hit => Assert.Equal(overlap, hit.Mtv.Length(), 4));
+        Assert.All(narrow, hit => Assert.True(Vector2.Dot(hit.Mtv, hit.Apart) > 0, $"{hit.Mtv} points into the other ship."));
     }
 
     [Fact]

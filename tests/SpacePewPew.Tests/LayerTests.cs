@@ -85,6 +85,11 @@ public class LayerTests
         Assert.Equal(Vector2.Zero, directional.Direction);
         Assert.Equal(baseIntensity, chroma.Intensity);
         Assert.Equal(baseIntensity, directional.Intensity);
+
+        // The next warp ramps the directional aberration up from nothing again.
+        engine.TargetWarpFactor = 30000;
+        Assert.True(host.RunUntil(() => directional.IsEnabled, 200), "The second warp never began.");
+        Assert.Equal(0, directional.Intensity);
     }
 
     [Fact]

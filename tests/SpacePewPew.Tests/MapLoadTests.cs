@@ -36,6 +36,20 @@ public class MapLoadTests
         Assert.True(host.RunUntil(() => true, 1));
     }
 
+    [Fact]
+    public void AnotherMapIsSeenThroughItsOwnMainCamera()
+    {
+        using var host = EngineHost.Start();
+        (Mapping.Map map, Mapping.Resources.IMapResources resources) = EngineHost.Await(() => host.Provider.LoadAsync("/TestMap.spacePpMap"));
+
+        host.PewPew.SetMap(map, resources);
+        Assert.Same(map.MainCamera, host.PewPew.CurrentCamera);
+        Assert.True(host.RunUntil(() => true, 1));
+
+        host.PewPew.UnloadMap();
+        resources.Dispose();
+    }
+
     [Theory]
     [InlineData("{ \"Version\": \"1.0\", \"Cameras\": [ ")]
     [InlineData("not json")]

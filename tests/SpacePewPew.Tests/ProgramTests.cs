@@ -119,6 +119,7 @@ public sealed class ProgramTests : IDisposable
         Has(log, "Mounted '" + _dir + "/Data/' as '/'.");
         Has(log, "Loading map '/TestMap.spacePpMap'...");
         Has(log, "Loading ship '/Ships/Player.ppMapShip'...");
+        Has(log, "Loading layer 'Starfield'...");
         // Frames keep coming: the picture (stats overlay, moving ships) keeps changing.
         byte[] last = Screenshot();
         for (int i = 0; i < 3; ++i)

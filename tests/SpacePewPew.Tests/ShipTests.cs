@@ -233,6 +233,20 @@ public class ShipTests
     }
 
     [Fact]
+    public void AShotAimedPastTheGunArcLeavesAlongItsNearerEdge()
+    {
+        using var host = EngineHost.Start();
+        host.StopAi();
+        // The ship faces up; an aim of 170 degrees (left, a little down) is 100 degrees left of its nose, past the -45 edge.
+        host.Ship("Player").ShipConfiguration.Guns[0].Angle = 170;
+        host.Code<ShipGunComponent>("Player").PewPew();
+        SpriteEntity bullet = host.Map.Sprites.Single(item => item.Name.StartsWith("Bullet_Player_"));
+
+        Assert.True(host.RunUntil(() => true, 1));
+        Assert.Equal(-45, bullet.Transform.LocalAngle, 3);
+    }
+
+    [Fact]
     public void CloakShimmersTheDisplacementSpriteOfTheShipThatHasIt()
     {
         using var host = EngineHost.Start();

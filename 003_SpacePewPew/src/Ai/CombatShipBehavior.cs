@@ -290,9 +290,8 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
         // Can't attack without a target.
         if (target is null)
         {
-            // The first check is redundant once AiState is Fleeing. The net effect is that losing
-            // the target ends a flee.
-            if ((AiState is not (AiState.Evading or AiState.EvadingNoShooting)) && (AiState == AiState.Fleeing))
+            // Losing the target ends an attack, but not an evasion or a flight.
+            if ((AiState is not (AiState.Evading or AiState.EvadingNoShooting)) && (AiState != AiState.Fleeing))
             {
                 AiState = AiState.Nothing;
             }

@@ -250,9 +250,9 @@ public class CollisionSystem
             }
         }
 
-        // The direction is flipped using the dot product of the two world positions, not their
-        // difference. The sign depends on where both objects sit relative to the origin.
-        if (Vector2.Dot(poly0Location, poly1Location) < 0)
+        // The vector is turned to point from the second polygon to the first, so it moves the
+        // first one out of the second.
+        if (Vector2.Dot(poly0Location - poly1Location, result) < 0)
         {
             result = Vector2.Negate(result);
         }

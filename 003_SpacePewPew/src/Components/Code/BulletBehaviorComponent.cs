@@ -197,7 +197,7 @@ public class BulletBehaviorComponent
 		// Clamp result.
 		if (targetAngle > 180)
 		{
-			targetAngle = 360 - targetAngle;
+			targetAngle -= 360;
 		}
 		else if (targetAngle < -180)
 		{

@@ -394,7 +394,7 @@ public class EngineComponent
         // Reset back to our original size.
         if (_engineSprite is not null)
         {
-            _engineSprite.Sprite.Scale = _engineSpriteScale;
+            _engineSprite.Scale = _engineSpriteScale;
         }
 
         // Update the animation.

@@ -108,7 +108,7 @@ public class MapProvider
         {
             MapLayerData schema = layerSchemas[i];
 
-            GorgonApplication.Log.Print($"Loading camera '{schema.Name}'...", LoggingLevel.Verbose);
+            GorgonApplication.Log.Print($"Loading layer '{schema.Name}'...", LoggingLevel.Verbose);
                     
             // Duplicate names are compared without regard to case, and the first definition wins.
             // Each check scans the whole list, so the cost grows quadratically with the layer
