@@ -3,7 +3,7 @@
 //   host.RunUntil(() => cond, maxFrames);          // frames through GorgonApplication.Run + PewPew.Run's Idle; true if cond held
 //   host.Map, host.PewPew, host.Provider, host.Loader, host.FileSystem, host.Renderer, host.Input, host.Frames
 //   host.Ship("Player"), host.Code<EngineComponent>("Player"), host.Modules<T>() (code modules by type)
-//   host.Keys("keydown w sleep 1 keyup w")         // xdotool in the background; Dispose ends it and releases the key after "keydown"
+//   host.Key("keydown w", Keys.W)                  // xdotool, then waits until Input sees W down ("keyup w": up); Dispose releases a key left down
 //   host.StopAi()                                  // disables the AI scripts, so no ship but the player moves or shoots
 // EngineHost.Await(() => task) runs an engine task as the program's Load handler does: on the UI thread, pumping messages.
 // EngineHost.Start(attach: false) stops after the map load; host.Attach() then runs SetMode (appsettings Resolution) and SetMap.
@@ -167,12 +167,19 @@ public sealed class EngineHost : IDisposable
         return met;
     }
 
-    /// <summary>Runs xdotool with <paramref name="args"/> in the background (e.g. "keydown w sleep 1 keyup w").</summary>
-    public Process Keys(string args)
+    /// <summary>Presses or releases a key with xdotool (e.g. "keydown w" or "keyup w"), then waits until the engine's input sees <paramref name="key"/> so.</summary>
+    public void Key(string args, Keys key)
     {
         var process = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false })!;
         _keys.Add((process, args));
-        return process;
+        process.WaitForExit();
+        bool down = args.StartsWith("keydown");
+        var watch = Stopwatch.StartNew();
+        while (Input.IsKeyPressed(key) != down)
+        {
+            Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the key state.");
+            Thread.Sleep(1);
+        }
     }
 
     public void Dispose()

@@ -1,4 +1,5 @@
 using System.Numerics;
+using System.Windows.Forms;
 using Gorgon.Timing;
 using SpacePewPew.Components.Code;
 using SpacePewPew.Entities;
@@ -20,12 +21,20 @@ public class ShipTests
         Vector3 earfStart = earf.Transform.LocalPosition;
         EngineComponent engine = player.GetCode<EngineComponent>()!;
 
-        var keys = host.Keys("keydown w sleep 1 keyup w");
-        Assert.True(host.RunUntil(() => keys.HasExited && engine.CurrentSpeed >= engine.TargetSpeed, 300));
+        // W is held for 30 frames: the target climbs 8 (300 / 40, rounded up) a second of the time it was seen down.
+        float held = 0;
+        host.Key("keydown w", Keys.W);
+        host.RunUntil(() =>
+        {
+            held += Step;
+            return false;
+        }, 30);
+        host.Key("keyup w", Keys.W);
         float target = engine.TargetSpeed;
+        Assert.Equal(8 * held, target, 3);
+        Assert.True(host.RunUntil(() => engine.CurrentSpeed >= engine.TargetSpeed, 300));
         host.RunUntil(() => false, 5);
 
-        Assert.InRange(target, 0.5f, 8.0f);
         Assert.Equal(target, engine.TargetSpeed);
         Assert.Equal(Vector3.Zero, player.Transform.LocalPosition);
         Vector2 moved = new(earf.Transform.LocalPosition.X - earfStart.X, earf.Transform.LocalPosition.Y - earfStart.Y);
@@ -48,8 +57,9 @@ public class ShipTests
             }
         };
 
-        host.Keys("keydown space sleep 20 keyup space");
-        Assert.True(host.RunUntil(() => shots.Count == 3, 600));
+        host.Key("keydown space", Keys.Space);
+        Assert.True(host.RunUntil(() => shots.Count == 3, 3000));
+        host.Key("keyup space", Keys.Space);
 
         Assert.All(shots.Zip(shots.Skip(1), (a, b) => b - a), gap => Assert.True(gap >= 0.99f, $"gap {gap}"));
     }
@@ -58,14 +68,16 @@ public class ShipTests
     public void PauseKeyTogglesScaledTime()
     {
         using var host = EngineHost.Start();
-        host.Keys("keydown Pause sleep 0.3 keyup Pause");
-        Assert.True(host.RunUntil(() => host.PewPew.IsPaused, 100));
+        host.Key("keydown Pause", Keys.Pause);
+        Assert.True(host.RunUntil(() => host.PewPew.IsPaused, 5));
+        host.Key("keyup Pause", Keys.Pause);
         float paused = GorgonTiming.SecondsSinceStart;
         host.RunUntil(() => false, 10);
         Assert.Equal(paused, GorgonTiming.SecondsSinceStart);
 
-        host.Keys("keydown Pause sleep 0.3 keyup Pause");
-        Assert.True(host.RunUntil(() => !host.PewPew.IsPaused, 100));
+        host.Key("keydown Pause", Keys.Pause);
+        Assert.True(host.RunUntil(() => !host.PewPew.IsPaused, 5));
+        host.Key("keyup Pause", Keys.Pause);
         Assert.Equal(1.0f, GorgonTiming.TimeScale);
     }
 
@@ -79,14 +91,16 @@ public class ShipTests
         Planet luna = host.Map.Planets.First(item => item.Name == "Luna");
         Vector3 lunaFromEarf = luna.Transform.LocalPosition - earf.Transform.LocalPosition;
 
-        host.Keys("keydown h sleep 0.3 keyup h");
-        Assert.True(host.RunUntil(() => earf.Transform.LocalPosition.X == 0 && earf.Transform.LocalPosition.Y == 0, 100));
+        host.Key("keydown h", Keys.H);
+        Assert.True(host.RunUntil(() => earf.Transform.LocalPosition.X == 0 && earf.Transform.LocalPosition.Y == 0, 5));
+        host.Key("keyup h", Keys.H);
         Assert.Equal(lunaFromEarf.Y, (luna.Transform.LocalPosition - earf.Transform.LocalPosition).Y, 4);
         Assert.Equal(Vector3.Zero, player.Transform.LocalPosition);
         Assert.Equal(Vector3.Zero, host.Map.MainCamera.Transform.LocalPosition);
 
-        host.Keys("keydown period sleep 0.3 keyup period");
-        Assert.True(host.RunUntil(() => earf.Transform.LocalPosition.X != 0, 100));
+        host.Key("keydown period", Keys.OemPeriod);
+        Assert.True(host.RunUntil(() => earf.Transform.LocalPosition.X != 0, 5));
+        host.Key("keyup period", Keys.OemPeriod);
         Assert.Equal(-10.25f, earf.Transform.LocalPosition.X, 4);
         Assert.Equal(-5f, earf.Transform.LocalPosition.Y, 4);
         Assert.Equal(lunaFromEarf.X, (luna.Transform.LocalPosition - earf.Transform.LocalPosition).X, 4);
