@@ -1,4 +1,4 @@
-// Part of the stand-in for the graphics library: an animation, a named set of tracks (read from .gorAnim files by the content loader).
+// Part of the stand-in for the graphics library: an animation, a set of named tracks (read from .gorAnim files by the content loader).
 using Gorgon.Graphics;
 using SharpDX;
 using Vector2 = System.Numerics.Vector2;
@@ -9,8 +9,6 @@ namespace Gorgon.Animation;
 
 public interface IGorgonAnimation
 {
-    string Name { get; }
-
     float Length { get; }
 
     bool IsLooped { get; set; }
@@ -34,8 +32,6 @@ public interface IGorgonAnimation
 
 internal sealed class GorgonAnimation : IGorgonAnimation
 {
-    public string Name { get; set; }
-
     public float Length { get; set; }
 
     public bool IsLooped { get; set; }

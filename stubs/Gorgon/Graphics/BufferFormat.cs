@@ -3,9 +3,7 @@ namespace Gorgon.Graphics;
 
 public enum BufferFormat
 {
-    Unknown = 0,
     R8G8B8A8_UNorm,
-    B8G8R8A8_UNorm,
     R16G16B16A16_Float,
     D24_UNorm_S8_UInt,
     D32_Float

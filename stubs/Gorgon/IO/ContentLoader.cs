@@ -126,7 +126,6 @@ internal sealed class ContentLoader : IGorgonContentLoader
 
         return (IGorgonAnimation)new GorgonAnimation
         {
-            Name = (string?)json["Name"] ?? path,
             Length = F(json, "Length"),
             IsLooped = (bool?)json["IsLooped"] ?? false,
             Speed = F(json, "Speed", 1),

@@ -9,8 +9,6 @@ public interface IGorgonVirtualFile
 {
     string FullPath { get; }
 
-    string Name { get; }
-
     Stream OpenStream();
 }
 
@@ -37,8 +35,6 @@ public sealed class GorgonFileSystem : IGorgonFileSystem, IGorgonFileSystemNotif
     private sealed class VirtualFile(string fullPath, string physicalPath) : IGorgonVirtualFile
     {
         public string FullPath { get; } = fullPath;
-
-        public string Name => Path.GetFileName(physicalPath);
 
         public Stream OpenStream() => File.OpenRead(physicalPath);
     }

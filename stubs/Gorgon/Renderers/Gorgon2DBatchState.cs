@@ -78,7 +78,7 @@ public sealed class Gorgon2DBatchStateBuilder
 
     public Gorgon2DBatchStateBuilder ResetShader(ShaderType shaderType)
     {
-        _state = shaderType == ShaderType.Vertex ? _state with { VertexShaderState = null } : _state with { PixelShaderState = null };
+        _state = _state with { VertexShaderState = null };
         return this;
     }
 

@@ -25,7 +25,6 @@ public abstract class Gorgon2DEffect : IDisposable
     private (int Width, int Height)? _outputSize;
     private GorgonRenderTargetView? _previousTarget;
 
-    public string Name { get; }
     public Gorgon2D Renderer { get; }
     protected GorgonGraphics Graphics => Renderer.Graphics;
     protected Gorgon2DBatchStateAllocator BatchStateAllocator { get; } = new();
@@ -111,6 +110,5 @@ public abstract class Gorgon2DEffect : IDisposable
     protected Gorgon2DEffect(Gorgon2D renderer, string name, string description, int passCount)
     {
         Renderer = renderer;
-        Name = name;
     }
 }

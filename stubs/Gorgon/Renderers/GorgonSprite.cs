@@ -59,9 +59,7 @@ public class GorgonSprite
 
 public enum TextDrawMode
 {
-    GlyphsOnly,
-    OutlinedGlyphs,
-    OutlineOnly
+    OutlinedGlyphs
 }
 
 public class GorgonTextSprite(GorgonFont font)

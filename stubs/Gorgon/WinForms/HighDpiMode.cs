@@ -5,11 +5,7 @@ namespace System.Windows.Forms;
 
 public enum HighDpiMode
 {
-    DpiUnaware,
-    SystemAware,
-    PerMonitor,
-    PerMonitorV2,
-    DpiUnawareGdiScaled
+    PerMonitorV2
 }
 
 public static class HighDpiModeExtensions

@@ -9,8 +9,7 @@ namespace Gorgon.Graphics.Core;
 public enum FeatureSet
 {
     Level_12_0 = 0xc000,
-    Level_12_1 = 0xc100,
-    Level_12_2 = 0xc200
+    Level_12_1 = 0xc100
 }
 
 public interface IGorgonVideoOutputInfo

@@ -11,7 +11,6 @@ public abstract class GorgonRenderTargetView
 {
     public abstract int Width { get; }
     public abstract int Height { get; }
-    public abstract BufferFormat Format { get; }
     internal abstract Bitmap Bitmap { get; }
 }
 
@@ -21,7 +20,7 @@ public sealed class GorgonRenderTarget2DView : GorgonRenderTargetView, IGorgonTe
     public string Name => Texture.Name;
     public override int Width => Texture.Width;
     public override int Height => Texture.Height;
-    public override BufferFormat Format => Texture.Format;
+    public BufferFormat Format => Texture.Format;
     public TextureBinding Binding { get; }
     public ResourceUsage Usage { get; }
     internal override Bitmap Bitmap => Texture.Bitmap;
@@ -53,10 +52,8 @@ public sealed class GorgonRenderTarget2DView : GorgonRenderTargetView, IGorgonTe
 
 public sealed class GorgonDepthStencil2DView : IDisposable
 {
-    public string Name { get; }
     public int Width { get; }
     public int Height { get; }
-    public BufferFormat Format { get; }
 
     public static GorgonDepthStencil2DView CreateDepthStencil(GorgonGraphics graphics, IGorgonTexture2DInfo info) => new(info);
 
@@ -75,9 +72,7 @@ public sealed class GorgonDepthStencil2DView : IDisposable
 
     private GorgonDepthStencil2DView(IGorgonTexture2DInfo info)
     {
-        Name = info.Name;
         Width = info.Width;
         Height = info.Height;
-        Format = info.Format;
     }
 }

@@ -1,17 +1,12 @@
 // Part of the stand-in for the graphics library: shaders and constant buffers. Nothing is compiled: a
-// shader keeps its source and entry point, a constant buffer keeps the bytes written to it.
+// shader is only a handle for the shader states, a constant buffer keeps the bytes written to it.
 namespace Gorgon.Graphics.Core;
 
-public sealed record GorgonShaderMacro(string Name, string? Value = null);
+// Nothing creates a macro: the effects hand their empty Macros list to the shader factory.
+public sealed class GorgonShaderMacro;
 
 public abstract class GorgonShader : IDisposable
 {
-    public string Name => EntryPoint;
-    internal string SourceCode { get; set; } = string.Empty;
-    internal string EntryPoint { get; set; } = string.Empty;
-    internal string? SourcePath { get; set; }
-    internal IReadOnlyList<GorgonShaderMacro> Macros { get; set; } = [];
-
     public void Dispose()
     {
     }
@@ -36,12 +31,7 @@ public static class GorgonShaderFactory
     public static T Compile<T>(GorgonGraphics graphics, string shaderSource, string entryPoint, bool debug = false, IEnumerable<GorgonShaderMacro>? macros = null, string? sourcePath = null)
         where T : GorgonShader
     {
-        var shader = (T)Activator.CreateInstance(typeof(T), true);
-        shader.SourceCode = shaderSource;
-        shader.EntryPoint = entryPoint;
-        shader.SourcePath = sourcePath;
-        shader.Macros = macros?.ToArray() ?? [];
-        return shader;
+        return (T)Activator.CreateInstance(typeof(T), true);
     }
 }
 
@@ -72,7 +62,6 @@ public sealed class GorgonConstantBuffer
 public sealed class GorgonConstantBufferView : IDisposable
 {
     public GorgonConstantBuffer Buffer { get; }
-    public string Name { get; }
 
     public static GorgonConstantBufferView CreateConstantBuffer(GorgonGraphics graphics, GorgonConstantBufferInfo info) => new(info);
 
@@ -82,7 +71,6 @@ public sealed class GorgonConstantBufferView : IDisposable
 
     private GorgonConstantBufferView(GorgonConstantBufferInfo info)
     {
-        Name = info.Name;
         Buffer = new GorgonConstantBuffer(info.SizeInBytes);
     }
 }

@@ -5,7 +5,6 @@ namespace Gorgon.Graphics.Core;
 [Flags]
 public enum WriteMask
 {
-    None = 0,
     Red = 1,
     Green = 2,
     Blue = 4,
@@ -15,8 +14,7 @@ public enum WriteMask
 
 public enum StencilFace
 {
-    Front,
-    Back
+    Front
 }
 
 public enum StencilOperation
@@ -29,14 +27,12 @@ public enum StencilOperation
 public enum Comparison
 {
     Less,
-    LessEqual,
     Always
 }
 
 public enum ShaderType
 {
-    Vertex,
-    Pixel
+    Vertex
 }
 
 public sealed record GorgonSamplerState
@@ -92,7 +88,6 @@ public sealed record GorgonDepthStencilState
     internal bool IsDepthWriteEnabled { get; init; }
     internal bool IsStencilEnabled { get; init; }
     internal (StencilOperation Fail, StencilOperation DepthFail, StencilOperation Pass, Comparison Comparison) FrontFace { get; init; } = (StencilOperation.Keep, StencilOperation.Keep, StencilOperation.Keep, Comparison.Always);
-    internal (StencilOperation Fail, StencilOperation DepthFail, StencilOperation Pass, Comparison Comparison) BackFace { get; init; } = (StencilOperation.Keep, StencilOperation.Keep, StencilOperation.Keep, Comparison.Always);
 }
 
 public sealed class GorgonDepthStencilStateBuilder
@@ -113,17 +108,13 @@ public sealed class GorgonDepthStencilStateBuilder
 
     public GorgonDepthStencilStateBuilder StencilOperation(StencilFace face, StencilOperation fail, StencilOperation depthFail, StencilOperation pass)
     {
-        _state = face == StencilFace.Front
-            ? _state with { FrontFace = (fail, depthFail, pass, _state.FrontFace.Comparison) }
-            : _state with { BackFace = (fail, depthFail, pass, _state.BackFace.Comparison) };
+        _state = _state with { FrontFace = (fail, depthFail, pass, _state.FrontFace.Comparison) };
         return this;
     }
 
     public GorgonDepthStencilStateBuilder StencilComparison(StencilFace face, Comparison comparison)
     {
-        _state = face == StencilFace.Front
-            ? _state with { FrontFace = _state.FrontFace with { Comparison = comparison } }
-            : _state with { BackFace = _state.BackFace with { Comparison = comparison } };
+        _state = _state with { FrontFace = _state.FrontFace with { Comparison = comparison } };
         return this;
     }
 

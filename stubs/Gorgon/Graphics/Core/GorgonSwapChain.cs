@@ -1,7 +1,6 @@
 // Part of the stand-in for the graphics library: the swap chain. Its back buffer is a render target bitmap
 // that Present paints on the window; it follows the window's client size while windowed.
 using System.Windows.Forms;
-using Gorgon.Graphics.Core.Properties;
 
 namespace Gorgon.Graphics.Core;
 
@@ -10,8 +9,6 @@ public readonly struct GorgonVideoMode(int width, int height, BufferFormat forma
     public int Width { get; } = width;
     public int Height { get; } = height;
     public BufferFormat Format { get; } = format;
-
-    public override string ToString() => string.Format(Resources.GORGFX_TOSTR_VIDEO_MODE, Width, Height, Format);
 }
 
 public class GorgonSwapChainInfo(int width, int height, BufferFormat format)

@@ -61,7 +61,6 @@ public class GorgonTexture2DLoadOptions
 [Flags]
 public enum TextureBinding
 {
-    None = 0,
     ShaderResource = 1,
     RenderTarget = 2,
     DepthStencil = 4

@@ -1,4 +1,4 @@
-// Part of the stand-in for the graphics library: the texture cache. It counts users but keeps every texture until Clear.
+// Part of the stand-in for the graphics library: the texture cache. It keeps every texture until Clear.
 using System.Collections;
 
 namespace Gorgon.Graphics.Core;
@@ -6,24 +6,18 @@ namespace Gorgon.Graphics.Core;
 public sealed class GorgonTextureCache<T> : IEnumerable<T>, IDisposable
     where T : GorgonTexture2D
 {
-    // The cached textures and their user counts, by name.
-    private readonly Dictionary<string, (T Texture, int Users)> _textures = new(StringComparer.OrdinalIgnoreCase);
+    // The cached textures, by name.
+    private readonly Dictionary<string, T> _textures = new(StringComparer.OrdinalIgnoreCase);
 
     public T? FindTexture(string name)
     {
         lock (_textures)
         {
-            if (!_textures.TryGetValue(name, out (T Texture, int Users) entry))
-            {
-                return null;
-            }
-
-            _textures[name] = (entry.Texture, entry.Users + 1);
-            return entry.Texture;
+            return _textures.TryGetValue(name, out T? texture) ? texture : null;
         }
     }
 
-    // Finds the texture (counting a user) or loads and adds it; loads run one at a time so a file is never loaded twice.
+    // Finds the texture or loads and adds it; loads run one at a time so a file is never loaded twice.
     internal T GetOrAdd(string name, Func<T> load)
     {
         lock (_textures)
@@ -42,32 +36,20 @@ public sealed class GorgonTextureCache<T> : IEnumerable<T>, IDisposable
     {
         lock (_textures)
         {
-            _textures.TryGetValue(texture.Name, out (T Texture, int Users) entry);
-            _textures[texture.Name] = (texture, entry.Users + 1);
+            _textures[texture.Name] = texture;
         }
     }
 
+    // A returned texture stays cached: only Clear releases textures.
     public void ReturnTexture(T? texture)
     {
-        if (texture is null)
-        {
-            return;
-        }
-
-        lock (_textures)
-        {
-            if ((_textures.TryGetValue(texture.Name, out (T Texture, int Users) entry)) && (entry.Texture == texture))
-            {
-                _textures[texture.Name] = (texture, System.Math.Max(entry.Users - 1, 0));
-            }
-        }
     }
 
     public void Clear()
     {
         lock (_textures)
         {
-            foreach ((T texture, _) in _textures.Values)
+            foreach (T texture in _textures.Values)
             {
                 texture.Dispose();
             }
@@ -82,7 +64,7 @@ public sealed class GorgonTextureCache<T> : IEnumerable<T>, IDisposable
     {
         lock (_textures)
         {
-            return _textures.Values.Select(item => item.Texture).ToList().GetEnumerator();
+            return _textures.Values.ToList().GetEnumerator();
         }
     }
 

@@ -8,8 +8,7 @@ namespace Gorgon.Graphics.Fonts;
 
 public enum FontHeightMode
 {
-    Points,
-    Pixels
+    Points
 }
 
 public enum FontStyle
@@ -53,11 +52,9 @@ public sealed class GorgonFont(GorgonFontInfo info) : IDisposable
     public void Dispose() => _font?.Dispose();
 }
 
-public sealed class GorgonFontFactory(GorgonGraphics graphics) : IDisposable
+public sealed class GorgonFontFactory : IDisposable
 {
     private readonly List<GorgonFont> _fonts = [];
-
-    public GorgonGraphics Graphics { get; } = graphics;
 
     public GorgonFont GetFont(GorgonFontInfo info)
     {
@@ -74,6 +71,10 @@ public sealed class GorgonFontFactory(GorgonGraphics graphics) : IDisposable
         }
 
         _fonts.Clear();
+    }
+
+    public GorgonFontFactory(GorgonGraphics graphics)
+    {
     }
 }
 

@@ -10,13 +10,16 @@ public enum LightType
     Directional
 }
 
-public abstract class GorgonLightCommon(string name)
+public abstract class GorgonLightCommon
 {
-    public string Name { get; } = name;
     public GorgonColor Color { get; set; } = GorgonColor.White;
     public float Intensity { get; set; } = 1.0f;
     public bool SpecularEnabled { get; set; }
     public float SpecularPower { get; set; } = 512.0f;
+
+    protected GorgonLightCommon(string name)
+    {
+    }
 }
 
 public class GorgonPointLight(string name) : GorgonLightCommon(name)
