@@ -7,7 +7,9 @@ namespace SpacePewPew.Collision;
 /// </summary>
 public class CollisionPolygon
 {
+    // The vertices of the polygon, in order.
     private readonly List<Vector2> _vertices = [];
+    // The edges of the polygon with their unit normals, rebuilt by UpdateEdges.
     private readonly List<(Vector2 edge, Vector2 normal)> _edges = [];
 
     /// <summary>

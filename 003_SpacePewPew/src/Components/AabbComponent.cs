@@ -9,6 +9,7 @@ namespace SpacePewPew.Components;
 public class AabbComponent
     : Component
 {
+    #region Properties.
     /// <summary>
     /// Property to set or return the union of the bounds of the entity's sprites.
     /// </summary>
@@ -25,7 +26,9 @@ public class AabbComponent
     {
         get;
     } = [];
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="AabbComponent"/> class.
     /// </summary>
@@ -34,4 +37,5 @@ public class AabbComponent
         : base(entity)
     {
     }
+    #endregion
 }

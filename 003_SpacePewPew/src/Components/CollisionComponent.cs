@@ -11,10 +11,14 @@ namespace SpacePewPew.Components;
 public class CollisionComponent
     : Component
 {
+    #region Variables.
     // The data is held by reference, like the other components.
     private readonly CollisionComponentData _data;
+    // The polygons built from the shape points.
     private readonly List<CollisionPolygon> _shape = [];
+    #endregion
 
+    #region Properties.
     /// <summary>
     /// Property to set or return whether the collider takes part in collisions.
     /// </summary>
@@ -41,7 +45,9 @@ public class CollisionComponent
     {
         get;
     } = [];
+    #endregion
 
+    #region Methods.
     // Builds one polygon per list of shape points.
     private void BuildShape()
     {
@@ -72,7 +78,9 @@ public class CollisionComponent
         _data.ShapePoints = new CollisionComponentData(data).ShapePoints;
         BuildShape();
     }
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="CollisionComponent"/> class.
     /// </summary>
@@ -84,4 +92,5 @@ public class CollisionComponent
         _data = data;
         BuildShape();
     }
+    #endregion
 }

@@ -7,6 +7,7 @@ namespace SpacePewPew.Components;
 /// </summary>
 public abstract class Component
 {
+    #region Properties.
     /// <summary>
     /// Property to return the entity that owns this component.
     /// </summary>
@@ -14,10 +15,13 @@ public abstract class Component
     {
         get;
     }
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="Component"/> class.
     /// </summary>
     /// <param name="entity">The entity that owns this component.</param>
     protected Component(Entity entity) => Entity = entity;
+    #endregion
 }

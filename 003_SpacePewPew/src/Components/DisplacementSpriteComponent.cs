@@ -14,11 +14,14 @@ namespace SpacePewPew.Components;
 public class DisplacementSpriteComponent
     : SpriteComponent
 {
+    #region Variables.
     // The data backing this component.
     private readonly DisplacementSpriteComponentData _data;
     // The current shader.
     private DisplacementEffect _shader;
+    #endregion
 
+    #region Properties.
     /// <summary>
     /// Property to set or return the strength of the displacement.
     /// </summary>
@@ -36,7 +39,9 @@ public class DisplacementSpriteComponent
         get => _data.ChromaticAberrationScale;
         set => _data.ChromaticAberrationScale = value;
     }
+    #endregion
 
+    #region Methods.
     /// <inheritdoc/>
     protected override bool OnCompareShaderSettings(SpriteComponent other) => other is DisplacementSpriteComponent otherSprite
                                                                                && otherSprite.Strength.EqualsEpsilon(Strength)
@@ -84,7 +89,9 @@ public class DisplacementSpriteComponent
         result.LoadShaderFromResources(resources);
         return result;
     }
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="DisplacementSpriteComponent"/> class.
     /// </summary>
@@ -93,4 +100,5 @@ public class DisplacementSpriteComponent
     /// <param name="resources">The resources for the map.</param>
     protected DisplacementSpriteComponent(Entity entity, DisplacementSpriteComponentData data, IMapResources resources)
         : base(entity, data, resources) => _data = data;
+    #endregion
 }

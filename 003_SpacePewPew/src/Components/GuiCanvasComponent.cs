@@ -8,6 +8,7 @@ namespace SpacePewPew.Components;
 public class GuiCanvasComponent
     : Component
 {
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="GuiCanvasComponent"/> class.
     /// </summary>
@@ -16,4 +17,5 @@ public class GuiCanvasComponent
         : base(item)
     {
     }
+    #endregion
 }

@@ -14,10 +14,18 @@ namespace SpacePewPew.Components;
 public class LitSpriteAnimationComponent
     : SpriteAnimationComponent
 {
-    // The lit controller: the maps share the diffuse region on their own array indices.
+    #region Value Types.
+    /// <summary>
+    /// The lit controller: the maps share the diffuse region on their own array indices.
+    /// </summary>
     private class LitController
         : SpriteComponentAnimController
     {
+        #region Methods.
+        /// <summary>
+        /// Function to give the normal and specular maps the region of the diffuse texture.
+        /// </summary>
+        /// <param name="animObject">The lit sprite being animated.</param>
         private static void UpdateMaps(SpriteComponent animObject)
         {
             var sprite = (LitSpriteComponent)animObject;
@@ -33,19 +41,24 @@ public class LitSpriteAnimationComponent
             }
         }
 
+        /// <inheritdoc/>
         protected override void OnRectangleUpdate(GorgonTrackRegistration track, SpriteComponent animObject, RectangleF value)
         {
             base.OnRectangleUpdate(track, animObject, value);
             UpdateMaps(animObject);
         }
 
+        /// <inheritdoc/>
         protected override void OnTexture2DUpdate(GorgonTrackRegistration track, SpriteComponent animObject, GorgonTexture2DView texture, RectangleF textureCoordinates, int textureArrayIndex)
         {
             base.OnTexture2DUpdate(track, animObject, texture, textureCoordinates, textureArrayIndex);
             UpdateMaps(animObject);
         }
+        #endregion
     }
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="LitSpriteAnimationComponent"/> class.
     /// </summary>
@@ -54,4 +67,5 @@ public class LitSpriteAnimationComponent
     /// <param name="resources">The resources for the map.</param>
     public LitSpriteAnimationComponent(LitSpriteComponent sprite, SpriteAnimationData data, IMapResources resources)
         : base(sprite, data, resources) => Controller = new LitController();
+    #endregion
 }

@@ -15,12 +15,24 @@ namespace SpacePewPew.Effects;
 public class LitSpriteEffect
     : PewPewEffectCore, IPewPewBatchEffect
 {
+    #region Variables
+
+    // The G-buffer targets (diffuse, normal, specular, position) bound while rendering.
     private readonly GorgonRenderTarget2DView[] _targets = new GorgonRenderTarget2DView[4];
+    // The builder for the batch state that carries the pixel shader.
     private readonly Gorgon2DBatchStateBuilder _batchBuilder = new();
+    // The G-buffer pixel shader.
     private GorgonPixelShader? _shader;
+    // The constant buffer for the normal and specular map indices.
     private GorgonConstantBufferView? _params;
+    // The state for the pixel shader and its constant buffer.
     private Gorgon2DShaderState<GorgonPixelShader>? _shaderState;
+    // The render target bound before Begin, bound again by End.
     private GorgonRenderTargetView? _originalTarget;
+
+    #endregion
+
+    #region Properties
 
     /// <summary>
     /// Property to set or return the texture array index of the normal map.
@@ -43,6 +55,9 @@ public class LitSpriteEffect
     /// <inheritdoc/>
     public override string DisplayName => "Lit Sprite Effect";
 
+    #endregion
+
+    #region Methods
     /// <inheritdoc/>
     protected internal override void InitializeProperties()
     {
@@ -105,7 +120,9 @@ public class LitSpriteEffect
 
     /// <inheritdoc/>
     public override PewPewEffectCore Clone() => new LitSpriteEffect(Data, Renderer, Resources);
+    #endregion
 
+    #region Constructor/Destructor
     /// <summary>
     /// Initializes a new instance of the <see cref="LitSpriteEffect"/> class.
     /// </summary>
@@ -116,4 +133,5 @@ public class LitSpriteEffect
         : base(data, renderer, resources)
     {
     }
+    #endregion
 }

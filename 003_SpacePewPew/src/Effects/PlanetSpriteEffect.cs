@@ -14,8 +14,14 @@ namespace SpacePewPew.Effects;
 public class PlanetSpriteEffect
     : PewPewEffectCore, IPewPewBatchEffect
 {
+    #region Variables
+
     // The shader that we're wrapping.
     private readonly PlanetSpriteEffectShader _shader;
+
+    #endregion
+
+    #region Properties
 
     /// <summary>
     /// Property to set or return whether to draw only the diffuse sphere, without the G-buffer (for the glow map).
@@ -56,6 +62,9 @@ public class PlanetSpriteEffect
     /// <inheritdoc/>
     public override string DisplayName => "Planet Sprite Effect";
 
+    #endregion
+
+    #region Methods
     /// <inheritdoc/>
     protected internal override void InitializeProperties()
     {
@@ -92,7 +101,9 @@ public class PlanetSpriteEffect
 
     /// <inheritdoc/>
     public override PewPewEffectCore Clone() => new PlanetSpriteEffect(Data, new PlanetSpriteEffectShader(Renderer), Resources);
+    #endregion
 
+    #region Constructor/Destructor
     /// <summary>
     /// Initializes a new instance of the <see cref="PlanetSpriteEffect"/> class.
     /// </summary>
@@ -101,4 +112,5 @@ public class PlanetSpriteEffect
     /// <param name="resources">The resources for the map.</param>
     public PlanetSpriteEffect(ShaderData data, Gorgon2DEffect effect, IMapResources resources)
         : base(data, effect, resources) => _shader = (PlanetSpriteEffectShader)effect;
+    #endregion
 }

@@ -21,6 +21,12 @@ public enum BlendModes
     /// Additive blending.
     /// </summary>
     AdditiveBlend = 3,
+    /// <summary>
+    /// Reverse blending, drawn as <see cref="AlphaBlend"/> by the batch states of <see cref="BlendModesExtensions"/>.
+    /// </summary>
     NormalReverse = 4,
+    /// <summary>
+    /// Masked additive blending, drawn as <see cref="AlphaBlend"/> by the batch states of <see cref="BlendModesExtensions"/>.
+    /// </summary>
     MaskAdd = 5
 }

@@ -15,6 +15,7 @@ namespace SpacePewPew.Components.Code;
 /// </remarks>
 internal static class CodeBehindCompiler
 {
+    #region Methods.
     /// <summary>
     /// Function to create the code behind component for an entity.
     /// </summary>
@@ -57,4 +58,5 @@ internal static class CodeBehindCompiler
             code.Initialize(engine, map, fontFactory, input);
         }
     }
+    #endregion
 }

@@ -11,8 +11,12 @@ namespace SpacePewPew.Components.Code;
 public class ShipGunComponent
     : CodeBehindComponent
 {
+    #region Variables.
+    // The ship that owns the guns.
     private readonly Ship _ship;
+    #endregion
 
+    #region Methods.
     /// <summary>
     /// Function to fire every active gun that is ready, along the gun's <see cref="ShipGun.Angle"/>.
     /// </summary>
@@ -51,10 +55,13 @@ public class ShipGunComponent
     protected override void OnShutdown()
     {
     }
+    #endregion
 
+    #region Constructor.
     /// <summary>Initializes a new instance of the <see cref="ShipGunComponent"/> class.</summary>
     /// <param name="entity">The ship that owns this component.</param>
     /// <param name="data">The data used to construct the component.</param>
     public ShipGunComponent(Ship entity, CodeBehindData data)
         : base(entity, data) => _ship = entity;
+    #endregion
 }

@@ -10,12 +10,19 @@ namespace SpacePewPew.Components.Code;
 public class SmallImpactComponent
     : CodeBehindComponent
 {
+    #region Variables.
+    // The sprite entity that shows the impact.
+    private readonly SpriteEntity _sprite;
+    // The animation controller for the impact sprite.
+    private SpriteAnimationComponent _animController;
+    #endregion
+
+    #region Constants.
     // How long an impact lasts, in seconds. DamageComponent waits for 0.75 seconds of it.
     private const float Duration = 1.0f;
+    #endregion
 
-    private readonly SpriteEntity _sprite;
-    private SpriteAnimationComponent _animController;
-
+    #region Properties.
     /// <summary>
     /// Property to return whether the impact has finished and been removed.
     /// </summary>
@@ -33,7 +40,9 @@ public class SmallImpactComponent
         get;
         private set;
     }
+    #endregion
 
+    #region Methods.
     /// <inheritdoc/>
     protected override void OnVariableUpdate(float frameDelta)
     {
@@ -84,10 +93,13 @@ public class SmallImpactComponent
             Engine.AnimationPlayer.Stop(_animController);
         }
     }
+    #endregion
 
+    #region Constructor.
     /// <summary>Initializes a new instance of the <see cref="SmallImpactComponent"/> class.</summary>
     /// <param name="entity">The sprite entity that shows the impact.</param>
     /// <param name="data">The data used to construct the component.</param>
     public SmallImpactComponent(SpriteEntity entity, CodeBehindData data)
         : base(entity, data) => _sprite = entity;
+    #endregion
 }

@@ -14,8 +14,12 @@ namespace SpacePewPew.Components.Code;
 public class SteeringComponent
     : CodeBehindComponent
 {
+    #region Variables.
+    // The ship that is steered.
     private readonly Ship _ship;
+    #endregion
 
+    #region Properties.
     /// <summary>
     /// Property to return the unit vector the ship faces.
     /// </summary>
@@ -42,7 +46,9 @@ public class SteeringComponent
         get;
         set;
     }
+    #endregion
 
+    #region Methods.
     // Wraps an angle into 0..360.
     private static float Wrap(float angle)
     {
@@ -50,6 +56,7 @@ public class SteeringComponent
         return angle < 0 ? angle + 360 : angle;
     }
 
+    // Sets the current angle, wrapped into 0..360, and the heading that goes with it.
     private void SetCurrentAngle(float angle)
     {
         CurrentAngle = Wrap(angle);
@@ -97,10 +104,13 @@ public class SteeringComponent
     protected override void OnShutdown()
     {
     }
+    #endregion
 
+    #region Constructor.
     /// <summary>Initializes a new instance of the <see cref="SteeringComponent"/> class.</summary>
     /// <param name="entity">The ship that owns this component.</param>
     /// <param name="data">The data used to construct the component.</param>
     public SteeringComponent(Ship entity, CodeBehindData data)
         : base(entity, data) => _ship = entity;
+    #endregion
 }

@@ -12,14 +12,24 @@ namespace SpacePewPew.Effects.Shaders;
 public class DirectionalChromaticAberrationShader
     : Gorgon2DEffect, IGorgon2DCompositorEffect
 {
+    #region Variables.
+    // The pixel shader that shifts the channels.
     private GorgonPixelShader? _shader;
+    // The constant buffer for the direction and intensity.
     private GorgonConstantBufferView? _settings;
+    // The state for the pixel shader and its constant buffer.
     private Gorgon2DShaderState<GorgonPixelShader>? _shaderState;
+    // The batch state for the pass, rebuilt when the default states change.
     private Gorgon2DBatchState? _batchState;
+    // The distance of the shift, in texels.
     private float _intensity = 1;
+    // The direction of the shift.
     private Vector2 _direction = Vector2.UnitX;
+    // Flag to indicate that the settings must be written to the constant buffer before rendering.
     private bool _settingsChanged = true;
+    #endregion
 
+    #region Properties.
     /// <summary>
     /// Property to set or return how far, in texels, the red and blue channels are shifted.
     /// </summary>
@@ -45,7 +55,9 @@ public class DirectionalChromaticAberrationShader
             _settingsChanged = true;
         }
     }
+    #endregion
 
+    #region Methods.
     /// <inheritdoc/>
     protected override void OnInitialize()
     {
@@ -106,7 +118,9 @@ public class DirectionalChromaticAberrationShader
         _settings?.Dispose();
         _shader?.Dispose();
     }
+    #endregion
 
+    #region Constructor/Finalizer.
     /// <summary>
     /// Initializes a new instance of the <see cref="DirectionalChromaticAberrationShader"/> class.
     /// </summary>
@@ -115,4 +129,5 @@ public class DirectionalChromaticAberrationShader
         : base(renderer, "Directional Chromatic Aberration", "Chromatic aberration along a direction", 1)
     {
     }
+    #endregion
 }

@@ -13,13 +13,21 @@ public class PlanetGlowMapData
     /// Property to return the strength of the glow; multiplies the tint.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float Strength { get; set; } = 1.0f;
+    public float Strength
+    {
+        get;
+        set;
+    } = 1.0f;
 
     /// <summary>
     /// Property to return the texture whose array index holds the glow map.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public TextureData DiffuseTexture { get; set; } = new();
+    public TextureData DiffuseTexture
+    {
+        get;
+        set;
+    } = new();
 
     /// <summary>
     /// Initializes a new instance of the <see cref="PlanetGlowMapData"/> class.

@@ -13,10 +13,21 @@ public class PlanetRadarData
     /// Property to return the size of the blip, in pixels.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public int IconSize { get; set; } = 16;
+    public int IconSize
+    {
+        get;
+        set;
+    } = 16;
 
+    /// <summary>
+    /// Property to return the color of the blip on the radar.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public GorgonColor Color { get; set; } = GorgonColor.White;
+    public GorgonColor Color
+    {
+        get;
+        set;
+    } = GorgonColor.White;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="PlanetRadarData"/> class.

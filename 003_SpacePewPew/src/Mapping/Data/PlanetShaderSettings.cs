@@ -12,13 +12,21 @@ public record PlanetShaderSettings
     /// Property to return the starting rotation, in degrees; null to take it from the time of day.
     /// </summary>
     [JsonProperty]
-    public Vector2? StartingRotationAngle { get; set; }
+    public Vector2? StartingRotationAngle
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Property to return the factor applied to the planet size to give the atmosphere size.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public Vector2 AtmosphereSizeDelta { get; set; } = Vector2.One;
+    public Vector2 AtmosphereSizeDelta
+    {
+        get;
+        set;
+    } = Vector2.One;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="PlanetShaderSettings"/> class.

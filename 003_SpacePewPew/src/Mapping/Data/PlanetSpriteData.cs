@@ -9,17 +9,35 @@ namespace SpacePewPew.Mapping.Data;
 public class PlanetSpriteData
     : LitSpriteComponentData
 {
+    /// <summary>
+    /// Property to return the texture whose array index and region hold the planet image.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public TextureData DiffuseTexture { get; set; } = new();
+    public TextureData DiffuseTexture
+    {
+        get;
+        set;
+    } = new();
 
     /// <summary>
     /// Property to return the name of the planet texture in the texture cache.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public string TextureResource { get; set; } = string.Empty;
+    public string TextureResource
+    {
+        get;
+        set;
+    } = string.Empty;
 
+    /// <summary>
+    /// Property to return the settings of the planet for the planet shader.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public PlanetShaderSettings ShaderSettings { get; set; } = new();
+    public PlanetShaderSettings ShaderSettings
+    {
+        get;
+        set;
+    } = new();
 
     /// <summary>
     /// Initializes a new instance of the <see cref="PlanetSpriteData"/> class.

@@ -9,20 +9,35 @@ namespace SpacePewPew.Mapping.Data;
 public class ShieldComponentData
     : SpriteComponentData
 {
+    /// <summary>
+    /// Property to return the maximum strength of the shield.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float MaxShieldStrength { get; set; }
+    public float MaxShieldStrength
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Property to return the initial shield strength.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float ShieldStrength { get; set; }
+    public float ShieldStrength
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Property to return the recharge rate, per second.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float RechargeRate { get; set; }
+    public float RechargeRate
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ShieldComponentData"/> class.

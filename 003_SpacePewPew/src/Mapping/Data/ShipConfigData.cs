@@ -8,29 +8,75 @@ namespace SpacePewPew.Mapping.Data;
 [JsonObject(MemberSerialization.OptIn)]
 public class ShipConfigData
 {
+    /// <summary>
+    /// Property to return the maximum velocity for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float MaxVel { get; set; }
+    public float MaxVel
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the acceleration for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float Accel { get; set; }
+    public float Accel
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the maximum turn rate for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float TurnRate { get; set; }
+    public float TurnRate
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the maximum hull strength for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public float MaxHull { get; set; }
+    public float MaxHull
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Property to return the name of the engine animation.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public string EngineAnim { get; set; } = string.Empty;
+    public string EngineAnim
+    {
+        get;
+        set;
+    } = string.Empty;
 
+    /// <summary>
+    /// Property to return whether this ship is the human ship or not.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public bool IsHuman { get; set; }
+    public bool IsHuman
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the guns of the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public ShipGunData[] Guns { get; set; } = [];
+    public ShipGunData[] Guns
+    {
+        get;
+        set;
+    } = [];
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ShipConfigData"/> class.

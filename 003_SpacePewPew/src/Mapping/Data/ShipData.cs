@@ -10,29 +10,85 @@ namespace SpacePewPew.Mapping.Data;
 public class ShipData
     : EntityData
 {
+    /// <summary>
+    /// Property to return the main visible sprite for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.Always)]
-    public LitSpriteComponentData ShipSprite { get; set; } = new();
+    public LitSpriteComponentData ShipSprite
+    {
+        get;
+        set;
+    } = new();
 
+    /// <summary>
+    /// Property to return the configuration for the ship.
+    /// </summary>
     [JsonProperty(Required = Required.Always)]
-    public ShipConfigData ShipConfiguration { get; set; } = new();
+    public ShipConfigData ShipConfiguration
+    {
+        get;
+        set;
+    } = new();
 
+    /// <summary>
+    /// Property to return the optional shields for the ship.
+    /// </summary>
     [JsonProperty]
-    public ShieldComponentData? Shields { get; set; }
+    public ShieldComponentData? Shields
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the optional lighting sprite for the ship.
+    /// </summary>
     [JsonProperty]
-    public SpriteComponentData? LightsSprite { get; set; }
+    public SpriteComponentData? LightsSprite
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the optional displacement sprite for the ship.
+    /// </summary>
     [JsonProperty]
-    public DisplacementSpriteComponentData? DisplaceSprite { get; set; }
+    public DisplacementSpriteComponentData? DisplaceSprite
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the optional engine sprite for the ship.
+    /// </summary>
     [JsonProperty]
-    public SpriteComponentData? EngineSprite { get; set; }
+    public SpriteComponentData? EngineSprite
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the animations attached to the sprites of the ship.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public SpriteAnimationData[] Animations { get; set; } = [];
+    public SpriteAnimationData[] Animations
+    {
+        get;
+        set;
+    } = [];
 
+    /// <summary>
+    /// Property to return the faction the ship belongs to.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public ShipFaction Faction { get; set; }
+    public ShipFaction Faction
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ShipData"/> class.

@@ -12,16 +12,31 @@ public class SpriteAnimationData
     /// Property to return the name of the sprite that is animated (e.g. "Sprite", "ShipSprite", "EngineSprite").
     /// </summary>
     [JsonProperty(Required = Required.Always)]
-    public string SpriteComponent { get; set; } = string.Empty;
+    public string SpriteComponent
+    {
+        get;
+        set;
+    } = string.Empty;
 
     /// <summary>
     /// Property to return the paths of the animations.
     /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public string[] Animations { get; set; } = [];
+    public string[] Animations
+    {
+        get;
+        set;
+    } = [];
 
+    /// <summary>
+    /// Property to return the path of the animation that is current when loaded.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public string CurrentAnimation { get; set; } = string.Empty;
+    public string CurrentAnimation
+    {
+        get;
+        set;
+    } = string.Empty;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SpriteAnimationData"/> class.

@@ -9,11 +9,25 @@ namespace SpacePewPew.Mapping.Data;
 public class SpriteEntityData
     : EntityData
 {
+    /// <summary>
+    /// Property to return the sprite of the entity.
+    /// </summary>
     [JsonProperty(Required = Required.Always)]
-    public SpriteComponentData Sprite { get; set; } = new();
+    public SpriteComponentData Sprite
+    {
+        get;
+        set;
+    } = new();
 
+    /// <summary>
+    /// Property to return the animations attached to the sprite.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public SpriteAnimationData[] Animations { get; set; } = [];
+    public SpriteAnimationData[] Animations
+    {
+        get;
+        set;
+    } = [];
 
     /// <summary>
     /// Initializes a new instance of the <see cref="SpriteEntityData"/> class.

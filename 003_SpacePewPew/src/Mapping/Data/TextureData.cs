@@ -9,11 +9,25 @@ namespace SpacePewPew.Mapping.Data;
 [JsonObject(MemberSerialization.OptIn)]
 public class TextureData
 {
+    /// <summary>
+    /// Property to return the index of the texture in the texture array of the sprite.
+    /// </summary>
     [JsonProperty(Required = Required.DisallowNull)]
-    public int ArrayIndex { get; set; }
+    public int ArrayIndex
+    {
+        get;
+        set;
+    }
 
+    /// <summary>
+    /// Property to return the optional region of the texture, in texel units.
+    /// </summary>
     [JsonProperty]
-    public RectangleF? Region { get; set; }
+    public RectangleF? Region
+    {
+        get;
+        set;
+    }
 
     /// <summary>
     /// Initializes a new instance of the <see cref="TextureData"/> class.
