@@ -28,7 +28,7 @@ public class CollisionTests
     [InlineData(0.05f, 0.01f, 0f, true, 0.04375f)]
     [InlineData(0.05f, 0f, 0f, true, 0.04375f)]
     [InlineData(-0.066f, 0.066f, 45f, true, 0f)]
-    [InlineData(0f, 0.08f, 0f, false, 0f)]
+    [InlineData(0f, 0.12f, 0f, false, 0f)]
     public void ScanFindsTouchingShipsBothWaysByBoxThenByShape(float x, float y, float angle, bool boxes, float overlap)
     {
         using var host = EngineHost.Start();

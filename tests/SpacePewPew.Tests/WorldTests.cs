@@ -3,7 +3,6 @@ using System.Numerics;
 using Gorgon.Graphics;
 using Gorgon.Renderers.Lights;
 using SpacePewPew.Entities;
-using SpacePewPew.Mapping;
 using SpacePewPew.Mapping.Data;
 using RectangleF = SharpDX.RectangleF;
 
@@ -31,6 +30,8 @@ public class WorldTests
             Assert.True(At(scene, planet.Aabb.Bounds).Is(40, 120, 200), $"{planet.Name} is not drawn with its texture.");
         }
         Assert.Equal(earf.Aabb.Bounds.Width / 2, luna.Aabb.Bounds.Width, 1);
+        Ship player = host.Ship("Player");
+        Assert.True(At(scene, player.Aabb.ComponentBounds[player.ShipSprite]).R > 150, $"The lit ship is not drawn: {At(scene, player.Aabb.ComponentBounds[player.ShipSprite])}.");
 
         Star sun = Assert.Single(host.Map.Stars);
         Color star = At(scene, sun.Aabb.Bounds);
@@ -47,34 +48,25 @@ public class WorldTests
         using var host = EngineHost.Start();
         Planet earf = host.Map.Planets.First(item => item.Name == "Earf");
         Assert.True(host.RunUntil(() => true, 1));
-        RectangleF plain = earf.Aabb.Bounds;
+        RectangleF plain = earf.Aabb.ComponentBounds[earf.PlanetSprite];
+        float turn = earf.PlanetaryRing!.Angle * MathF.PI / 180;
 
-        var data = new PlanetData
-        {
-            Transform = { Position = earf.Transform.Position, Anchor = new Vector2(0.5f) },
-            Radar = { IconSize = 20, Color = GorgonColor.RedPure },
-            PlanetSprite = { TextureResource = "/Images/earth.dds", Size = new SharpDX.Size2(128, 128), Queues = ["Planets"] },
-            AtmosphereSprite = new SpriteComponentData { SpriteResource = "/Sprites/Effects.gorSprite", Queues = ["Planets"] },
-            PlanetRingSprite = new PlanetRingData { SpriteResource = "/Sprites/Effects.gorSprite", RelativeScale = 2, Queues = ["Planets"] },
-            PlanetGlowMap = new PlanetGlowMapData { Queues = ["Planets"] }
-        };
-        data.PlanetSprite.ShaderSettings.AtmosphereSizeDelta = new Vector2(1.5f, 1.5f);
-        earf.UpdateFromTemplate(data);
-        Assert.True(host.RunUntil(() => true, 1));
-
-        Assert.Equal(20, earf.Radar.IconSize);
-        Assert.NotNull(earf.PlanetGlowMap);
-        Assert.Equal(plain.Width * 1.5f, earf.Aabb.ComponentBounds[earf.AtmosphereSprite!].Width, 1);
-        Assert.Equal(plain.Width * 2, earf.Aabb.ComponentBounds[earf.PlanetaryRing!].Width, 1);
-        // The planet's box takes in the ring.
-        Assert.Equal(plain.Width * 2, earf.Aabb.Bounds.Width, 1);
+        Assert.Equal(plain.Width * 1.25f, earf.Aabb.ComponentBounds[earf.AtmosphereSprite!].Width, 1);
+        Assert.Equal(plain.Width * 2 * (MathF.Cos(turn) + MathF.Sin(turn)), earf.Aabb.ComponentBounds[earf.PlanetaryRing].Width, 1);
+        // The planet's box takes in the ring; the glow map is drawn at its strength.
+        Assert.Equal(earf.Aabb.ComponentBounds[earf.PlanetaryRing], earf.Aabb.Bounds);
         Assert.Equal(plain.Center, earf.Aabb.Bounds.Center);
+        Assert.Equal(GorgonColor.White * 0.5f, earf.PlanetGlowMap!.Tint);
 
+        PlanetData data = host.Loader.GetMapData<PlanetData>("/Planets/Earth.ppMapPlanet");
+        data.Transform.Position = earf.Transform.Position;
+        data.Radar.IconSize = 20;
         data.AtmosphereSprite = null;
         data.PlanetRingSprite = null;
         data.PlanetGlowMap = null;
         earf.UpdateFromTemplate(data);
         Assert.True(host.RunUntil(() => true, 1));
+        Assert.Equal(20, earf.Radar.IconSize);
         Assert.Null(earf.AtmosphereSprite);
         Assert.Null(earf.PlanetaryRing);
         Assert.Null(earf.PlanetGlowMap);
@@ -102,19 +94,21 @@ public class WorldTests
     [Fact]
     public void DirectionalLightSitsOneUnitBackAlongItsDirection()
     {
-        Light light = MapObjectFactory.CreateLight(new LightData { Name = "Sun", Type = LightType.Directional, Direction = new Vector3(0, 0, 5) });
-        Assert.Equal(new Vector3(0, 0, -1), light.Transform.LocalPosition);
+        using var host = EngineHost.Start(attach: false);
+        Light light = Assert.Single(host.Map.Lights);
+        Vector3 placed = light.Transform.LocalPosition;
+        light.Direction = new Vector3(1, 0, 0);
+        Assert.Equal(placed, light.Transform.LocalPosition);
 
+        light.LightType = LightType.Directional;
+        light.Direction = new Vector3(0, 0, 5);
+        Assert.Equal(new Vector3(0, 0, -1), light.Transform.LocalPosition);
         light.Direction = new Vector3(3, 4, 0);
         Assert.Equal(new Vector3(-0.6f, -0.8f, 0), light.Transform.LocalPosition);
 
-        Light point = MapObjectFactory.CreateLight(new LightData { Name = "Lamp", Type = LightType.Point, Transform = { Position = new Vector3(1, 2, 3) } });
-        point.Direction = new Vector3(1, 0, 0);
-        Assert.Equal(new Vector3(1, 2, 3), point.Transform.LocalPosition);
-
         string[] queues = ["Ships"];
-        point.Queues = queues;
+        light.Queues = queues;
         queues[0] = "Planets";
-        Assert.Equal(["Ships"], point.Queues);
+        Assert.Equal(["Ships"], light.Queues);
     }
 }

@@ -68,8 +68,8 @@ public abstract class Gorgon2DEffect : IDisposable
 
         bool sizeChanged = _outputSize != (output.Width, output.Height);
         _outputSize = (output.Width, output.Height);
-        OnBeforeRender(output, sizeChanged);
         _previousTarget = Graphics.RenderTargets[0];
+        OnBeforeRender(output, sizeChanged);
 
         if (Graphics.RenderTargets[0] != output)
         {
