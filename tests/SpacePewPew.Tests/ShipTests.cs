@@ -141,6 +141,24 @@ public class ShipTests
     }
 
     [Fact]
+    public void EngineNozzleBrightensAndStretchesWithTheSpeed()
+    {
+        using var host = EngineHost.Start();
+        host.StopAi();
+        Ship ship = host.Ship("Player");
+        EngineComponent engine = ship.GetCode<EngineComponent>()!;
+        engine.TargetSpeed = ship.ShipConfiguration.MaxVelocity * 0.25f;
+        Assert.True(host.RunUntil(() => engine.CurrentSpeed == engine.TargetSpeed, 2000));
+        host.RunUntil(() => false, 5);
+
+        // A quarter of top speed gives 0.25^0.57 (about 0.45) of the tint, and the nozzle twice that in height, frame after frame.
+        float tint = MathF.Pow(0.25f, 0.57f) + (0.25f * 0.001f);
+        Assert.Equal(tint, ship.EngineSprite!.Tint.Alpha, 3);
+        Assert.Equal(1, ship.EngineSprite.Scale.X);
+        Assert.Equal(tint * 2, ship.EngineSprite.Scale.Y, 3);
+    }
+
+    [Fact]
     public void WarpStretchesInClimbsAndComesBackToTheSpeedBeforeIt()
     {
         using var host = EngineHost.Start();
