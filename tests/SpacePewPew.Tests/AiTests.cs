@@ -49,14 +49,24 @@ public class AiTests
         Assert.False(host.Code<AiShipTest>("Defender").IsUnderAttack);
         Assert.True(defender.Engine.TargetSpeed > 0, "The defender did not evade.");
 
+        // What the defender saw as it fired (its heading, the player's bearing, its aim), taken when its first bullet is made.
+        (Vector2 Heading, Vector2 ToPlayer, float Aim)? shot = null;
+        host.Map.Sprites.CollectionChanged += (_, e) =>
+        {
+            if (e.NewItems?.OfType<SpriteEntity>().Any(item => item.Name.StartsWith("Bullet_Defender_")) == true)
+            {
+                shot ??= (defender.Steering.Heading, Vector2.Normalize(player.Ship.Status.Position - defender.Ship.Status.Position), gun.Angle);
+            }
+        };
+
         // The evasion runs on scaled time; the defender's attack ends after a random 5 to 30 seconds of it.
         GorgonTiming.TimeScale = 8;
         Assert.True(host.RunUntil(() => host.Code<AiShipTest>("Defender").IsUnderAttack, 200), "The defender never turned on the player.");
         GorgonTiming.TimeScale = 1;
-        Assert.True(host.RunUntil(() => gun.LastShotTime > float.MinValue, 150), "The defender never fired back.");
-        Vector2 toPlayer = Vector2.Normalize(player.Ship.Status.Position - defender.Ship.Status.Position);
-        Assert.True(Vector2.Dot(defender.Steering.Heading, toPlayer) >= 0.7f, "The defender fired without facing the player.");
-        Assert.True(AngleOff(MathF.Atan2(toPlayer.Y, toPlayer.X) * 180 / MathF.PI, gun.Angle) < 1, "The gun was not aimed at the player.");
+        Assert.True(host.RunUntil(() => shot is not null, 150), "The defender never fired back.");
+        (Vector2 heading, Vector2 toPlayer, float aimed) = shot!.Value;
+        Assert.True(Vector2.Dot(heading, toPlayer) >= 0.7f, "The defender fired without facing the player.");
+        Assert.True(AngleOff(MathF.Atan2(toPlayer.Y, toPlayer.X) * 180 / MathF.PI, aimed) < 1, "The gun was not aimed at the player.");
         Assert.True(host.Modules<BulletBehaviorComponent>().Any(bullet => bullet.Ship == defender.Ship));
     }
 

@@ -8,6 +8,7 @@
 // EngineHost.Await(() => task) runs an engine task as the program's Load handler does: on the UI thread, pumping messages.
 // EngineHost.Start(attach: false) stops after the map load; host.Attach() then runs SetMode (appsettings Resolution) and SetMap.
 using System.Diagnostics;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Gorgon.Graphics;
@@ -33,6 +34,16 @@ public sealed class EngineHost : IDisposable
 {
     private readonly List<(Process Process, string Args)> _keys = [];
     private bool _disposed;
+
+    // Held open for the whole run, so that the X server does not reset whenever its last client leaves: Mono's Windows
+    // Forms closes a first connection just before it opens its own, and on a busy machine the server drops a connection
+    // made while it resets (the first Form fails with "Could not open display"). The programs ProgramTests starts come and go.
+    internal static readonly IntPtr Display;
+
+    static EngineHost() => Display = XOpenDisplay(IntPtr.Zero);
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XOpenDisplay(IntPtr name);
 
     public static string OutDir => AppDomain.CurrentDomain.BaseDirectory;
 

@@ -9,8 +9,7 @@ namespace SpacePewPew.Tests;
 // Runs TestApp.exe as a user does (a copy in a temporary folder, under the display of xvfb-run) and reads its log.
 public sealed class ProgramTests : IDisposable
 {
-    // Held open so that the X server does not reset (and refuse the next program) whenever its last client leaves.
-    private static readonly IntPtr Display = XOpenDisplay(IntPtr.Zero);
+    private static readonly IntPtr Display = EngineHost.Display;
     private readonly string _dir = Path.Combine(Path.GetTempPath(), "pewpew-" + Guid.NewGuid().ToString("N"));
     private readonly StringBuilder _stderr = new();
     private Process? _app;
@@ -194,9 +193,6 @@ public sealed class ProgramTests : IDisposable
         public int Format;
         public IntPtr Data0, Data1, Data2, Data3, Data4;
     }
-
-    [DllImport("libX11.so.6")]
-    private static extern IntPtr XOpenDisplay(IntPtr name);
 
     [DllImport("libX11.so.6")]
     private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
