@@ -80,15 +80,13 @@ public class MapLoadTests
 
         Assert.Throws<FileNotFoundException>(() => EngineHost.Await(() => host.Provider.LoadAsync("/Nowhere.spacePpMap")));
 
-        // The second call comes while the first is still loading.
-        (Mapping.Map map, Mapping.Resources.IMapResources resources) = EngineHost.Await(() =>
-        {
-            var first = host.Provider.LoadAsync("/TestMap.spacePpMap");
-            Assert.Throws<GorgonException>(() => host.Provider.LoadAsync("/TestMap.spacePpMap").GetAwaiter().GetResult());
-            return first;
-        });
+        // The second call comes while the first is still loading: as the first opens a file.
+        Task? second = null;
+        host.Provider.FileOpened += (_, _) => second ??= host.Provider.LoadAsync("/TestMap.spacePpMap");
+        (Mapping.Map map, Mapping.Resources.IMapResources resources) = EngineHost.Await(() => host.Provider.LoadAsync("/TestMap.spacePpMap"));
         resources.Dispose();
         Assert.Equal(3, map.Ships.Count);
+        Assert.IsType<GorgonException>(second!.Exception!.InnerException);
     }
 
     [Fact]
