@@ -272,6 +272,9 @@ public class AiTests
         Assert.False(nearStd.GotoRegion(new RectangleF(here.X + 0.25f, here.Y, 0.001f, 0.001f)));
         float expected = MathF.Min(MathF.Sqrt(2 * defender.Ship.ShipConfiguration.MaxAccel * 25), defender.Ship.ShipConfiguration.MaxVelocitySpec);
         Assert.Equal(expected, defender.Engine.TargetSpeed, 0);
+        // An offset moves the point picked in the region.
+        new StandardShipBehaviors(defender.Ship, defender.Steering, defender.Engine).GotoRegion(new RectangleF(here.X + 0.25f, here.Y, 0.001f, 0.001f), new Vector2(0, 0.25f));
+        Assert.True(AngleOff(defender.Steering.TargetAngle, Bearing(here, here + new Vector2(0.25f, 0.25f))) < 1);
 
         // No escort for a dead ship, nor while the attacker is next to it.
         player.Status.Position = here + new Vector2(3, 0);

@@ -224,7 +224,7 @@ public class StandardShipBehaviors
 
         // If we've provided an offset, then we want to adjust our position slightly when propulsion ends.
         // This allows us to "move through" a region and out to another in a smooth position.
-        Vector2 targetRegion = !offset.HasValue ? _regionPosition : offset.Value;
+        Vector2 targetRegion = !offset.HasValue ? _regionPosition : _regionPosition + offset.Value;
 
         // Calculate where we need to go and where we are going.
         Vector2 directionToGo = Vector2.Subtract(targetRegion, Ship.Status.Position);
