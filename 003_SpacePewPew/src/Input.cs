@@ -12,6 +12,7 @@ public class Input : IDisposable
 
     private MouseButtons   _downButtons;
     private MouseButtons   _upButtons;
+    private MouseButtons   _releasedButtons;
     private readonly HashSet<Keys> _downKeys = new();
     private readonly HashSet<Keys> _upKeys = new();
     private readonly Keys[]        _keyList;
@@ -38,8 +39,10 @@ public class Input : IDisposable
     internal void ResetKeyState()
     {
         _upKeys.Clear();
-        // Mouse button flags are cleared here and rebuilt below from buttons still held.
+        // Mouse button flags are cleared here and rebuilt below from buttons still held. A button
+        // reported down and released since then is kept for one frame, so its release is reported.
         _upButtons = 0;
+        _releasedButtons = _downButtons & ~Control.MouseButtons;
         _downButtons = 0;
 
         // Keys tracked as down but no longer held become "up" for the next frame.
@@ -112,10 +115,11 @@ public class Input : IDisposable
     public bool IsMouseButtonUp(MouseButtons button)
     {
         // A release is reported only for a button previously reported down, and only once.
-        if (IsMouseButtonPressed(button) || (_upButtons & button) == button || (_downButtons & button) != button)
+        if (IsMouseButtonPressed(button) || (_upButtons & button) == button || ((_downButtons | _releasedButtons) & button) != button)
             return false;
 
         _downButtons &= ~button;
+        _releasedButtons &= ~button;
         _upButtons |= button;
         
         return true;

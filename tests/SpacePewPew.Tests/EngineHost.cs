@@ -4,6 +4,7 @@
 //   host.Map, host.PewPew, host.Provider, host.Loader, host.FileSystem, host.Renderer, host.Input, host.Frames
 //   host.Ship("Player"), host.Code<EngineComponent>("Player"), host.Modules<T>() (code modules by type)
 //   host.Key("keydown w", Keys.W)                  // xdotool, then waits until Input sees W down ("keyup w": up); Dispose releases a key left down
+//   host.Mouse("mousedown 1", MouseButtons.Left, point)  // cursor to a point in the form, then waits until Input sees the button so
 //   host.StopAi()                                  // disables the AI scripts, so no ship but the player moves or shoots
 // EngineHost.Await(() => task) runs an engine task as the program's Load handler does: on the UI thread, pumping messages.
 // EngineHost.Start(attach: false) stops after the map load; host.Attach() then runs SetMode (appsettings Resolution) and SetMap.
@@ -189,6 +190,20 @@ public sealed class EngineHost : IDisposable
         while (Input.IsKeyPressed(key) != down)
         {
             Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the key state.");
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>Puts the cursor at <paramref name="at"/> in the form and presses or releases a button with xdotool ("mousedown 1" or "mouseup 1"), then waits until the engine's input sees <paramref name="button"/> so.</summary>
+    public void Mouse(string args, MouseButtons button, System.Drawing.Point at)
+    {
+        System.Drawing.Point screen = Form.PointToScreen(at);
+        Process.Start(new ProcessStartInfo("xdotool", $"mousemove {screen.X} {screen.Y} {args}") { UseShellExecute = false })!.WaitForExit();
+        var watch = Stopwatch.StartNew();
+        while (Input.IsMouseButtonPressed(button) != args.StartsWith("mousedown"))
+        {
+            Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the button state.");
+            Application.DoEvents();
             Thread.Sleep(1);
         }
     }

@@ -306,4 +306,26 @@ public class ShipTests
         host.PewPew.UnloadMap();
         Assert.False(big.ShipConfiguration.HasCloak);
     }
+
+    [Fact]
+    public void LeftClickSteersToTheCursorAndItsReleaseIsReportedAfterTheFrame()
+    {
+        using var host = EngineHost.Start();
+        host.StopAi();
+        SteeringComponent steering = host.Code<SteeringComponent>("Player");
+        Assert.True(host.RunUntil(() => true, 1));
+        float start = steering.TargetAngle;
+        var size = host.Form.ClientSize;
+
+        // Up and left of the ship at the middle of the view.
+        host.Mouse("mousedown 1", MouseButtons.Left, new System.Drawing.Point(size.Width / 4, size.Height / 4));
+        Assert.True(host.RunUntil(() => steering.TargetAngle != start, 5));
+        Assert.InRange(steering.TargetAngle, 270, 360);
+
+        // Released between frames, after the frame that read the click: the next frame still reports it, once.
+        host.Mouse("mouseup 1", MouseButtons.Left, new System.Drawing.Point(size.Width / 4, size.Height / 4));
+        Assert.True(host.RunUntil(() => true, 1));
+        Assert.True(host.Input.IsMouseButtonUp(MouseButtons.Left));
+        Assert.False(host.Input.IsMouseButtonUp(MouseButtons.Left));
+    }
 }

@@ -111,10 +111,15 @@ public class MapLayer
 
         var subLayer = new MapSubLayerComponent(this, data, _resources);
 
-        // At the limit the last entry is replaced, so the count never goes past 16 and the
-        // replaced sub-layer is dropped without returning its texture.
+        // At the limit the last entry is replaced, so the count never goes past 16; the replaced
+        // sub-layer's texture goes back to the shared cache.
         if (_renderables.Count >= MaxSubLayerCount)
         {
+            if (_renderables[^1].Texture is not null)
+            {
+                _resources.TextureCache.ReturnTexture(_renderables[^1].Texture!.Texture);
+            }
+
             _renderables[^1] = subLayer;
             return subLayer;
         }
@@ -168,7 +173,7 @@ public class MapLayer
     /// </summary>
     /// <param name="name">The name for the entity.</param>
     /// <returns>The new entity instance.</returns>
-    protected override Entity OnClone(string name) => new MapLayer(name, new MapLayerData(_data), _resources);
+    protected override Entity OnClone(string name) => new MapLayer(name, new MapLayerData(GetData()), _resources);
     #endregion
 
     #region Constructor/Finalizer.

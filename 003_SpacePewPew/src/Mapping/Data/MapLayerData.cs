@@ -50,6 +50,7 @@ public class MapLayerData :
     {
 	    // Both arrays are deep-copied, and each sub layer is cloned. A null slot would throw here,
 	    // because the MapSubLayerData copy constructor dereferences its argument.
+	    Name = other.Name;
 	    Queues = other.Queues.Length == 0 ? Array.Empty<string>() : new string[other.Queues.Length];
 	    SubLayers = other.SubLayers.Length == 0 ? Array.Empty<MapSubLayerData>() : new MapSubLayerData[other.SubLayers.Length];
 
