@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Numerics;
 using Gorgon.Graphics;
 using Gorgon.Graphics.Core;
 using Gorgon.Renderers;
@@ -83,6 +84,20 @@ public class DisplayTests
         Assert.Equal((512, 512), (scene.Width, scene.Height));
         GorgonTexture2D gui = Texture(host, Pixels.Gui);
         Assert.Equal((768, 768), (gui.Width, gui.Height));
+    }
+
+    [Fact]
+    public void UnprojectAndUntransformUndoProjectAndTransformOnAWideMovedCamera()
+    {
+        using var host = EngineHost.Start(attach: false);
+        Camera pan = host.Map.Cameras.First(item => item.Name == "Pan Camera");
+        pan.Transform.LocalPosition = new Vector3(0.5f, -0.3f, 0);
+        var world = new Vector3(-0.6f, 0.4f, 0);
+
+        Vector4 back = pan.Unproject(pan.Project(world, 4).ToVector3(), 4);
+        Assert.Equal(world.X, back.X, 4);
+        Assert.Equal(world.Y, back.Y, 4);
+        Assert.Equal(new Vector2(24), pan.UntransformVector(pan.TransformVector(new Vector2(24))));
     }
 
     // Counts the draw calls made before the GUI is drawn: the cameras, their queues and their effects.

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Numerics;
+using System.Reflection;
 using Gorgon.Graphics;
 using Gorgon.Renderers.Lights;
 using SpacePewPew.Entities;
@@ -89,6 +90,21 @@ public class WorldTests
         Assert.True(host.RunUntil(() => true, 1));
         Assert.Equal(Expected(1), new Vector2(sun.Aabb.Bounds.Center.X, sun.Aabb.Bounds.Center.Y));
         Assert.True(sun.Aabb.Bounds.Width > 96 * 1.3f);
+        // The angle is applied once, not again on every frame.
+        float turned = 96 * (MathF.Cos(MathF.PI / 6) + MathF.Sin(MathF.PI / 6));
+        for (int i = 0; i < 3; ++i)
+        {
+            Assert.True(host.RunUntil(() => true, 1));
+            Assert.Equal(turned, sun.Aabb.Bounds.Width, 1);
+        }
+
+        // A child that ignores its parent's rotation keeps its own angle, as it keeps its place.
+        Planet earf = host.Map.Planets.First(item => item.Name == "Earf");
+        sun.Transform.Parent = earf.Transform;
+        sun.Transform.IgnoreParentRotation = true;
+        earf.Transform.LocalAngle = 45;
+        Assert.True(host.RunUntil(() => true, 1));
+        Assert.Equal(turned, sun.Aabb.Bounds.Width, 1);
     }
 
     [Fact]
@@ -96,6 +112,11 @@ public class WorldTests
     {
         using var host = EngineHost.Start(attach: false);
         Light light = Assert.Single(host.Map.Lights);
+        // The point light handed to the renderer takes a new range.
+        light.Range = 9;
+        var gpu = (GorgonPointLight)typeof(Light).GetMethod("GetGpuLight", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(light, null)!;
+        Assert.Equal(9, gpu.Range);
+
         Vector3 placed = light.Transform.LocalPosition;
         light.Direction = new Vector3(1, 0, 0);
         Assert.Equal(placed, light.Transform.LocalPosition);

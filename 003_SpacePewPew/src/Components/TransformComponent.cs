@@ -135,10 +135,10 @@ public class TransformComponent : Component
 	{
 		get
 		{
-			if (Parent is not null)
+			if ((Parent is not null) && (!IgnoreParentRotation))
 			{
-				// Angles add up along the chain and are not wrapped, so they can fall outside 0 to
-				// 360.
+				// Angles add up along the chain (up to a child that ignores its parent's rotation, as
+				// its position does) and are not wrapped, so they can fall outside 0 to 360.
 				return LocalAngle + Parent.Angle;
 			}
 

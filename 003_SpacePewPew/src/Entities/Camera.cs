@@ -81,12 +81,12 @@ public class Camera
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public Vector4 Unproject(Vector3 projected, int parallax) =>
 		new((((2 * projected.X / ViewSize.Width) - 1) * parallax / Transform.Scale.X) + Transform.Position.X,
-		   (((2 * projected.Y / ViewSize.Height - 1) * parallax / Transform.Scale.Y) + Transform.Position.Y) / AspectRatio,
+		   ((2 * projected.Y / ViewSize.Height - 1) * parallax / (Transform.Scale.Y * AspectRatio)) + Transform.Position.Y,
 		   projected.Z, 0);
 
 	public Vector2 TransformVector(Vector2 vector) => new(vector.X / (ViewSize.Width * 0.5f));
 
-	public Vector2 UntransformVector(Vector2 vector) => new(vector.X * ViewSize.Width * 2);
+	public Vector2 UntransformVector(Vector2 vector) => new(vector.X * ViewSize.Width * 0.5f);
 
 	public RectangleF GetTargetRegion(Vector2 target, Vector2 size)
 	{
@@ -112,9 +112,13 @@ public class Camera
 	public float GetDistanceFromOrigin(Vector2 origin) => Vector2.Distance(Transform.Position.ToVector2(), origin);
 
 	/// <summary>
-	/// The fallback size is kept, so the view stays at its last set size.
+	/// The fallback size takes the current size, so the view stays at its last size.
 	/// </summary>
-	public void ResetViewSize() => _data.ViewSize = null;
+	public void ResetViewSize()
+	{
+		_viewSize = ViewSize;
+		_data.ViewSize = null;
+	}
 
 	protected override Entity OnClone(string name) => new Camera(new(_data, name));
 }

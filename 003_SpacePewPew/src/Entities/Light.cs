@@ -87,9 +87,8 @@ public class Light
     public float Range
     {
         get => _data.Range;
-        // Only the stored data changes here; the point light takes its range once, in the
-        // constructor.
-        set => _data.Range = value;
+        // Attenuation and range only apply to the point light.
+        set => _data.Range = _pointLight.Range = value;
     }
 
     /// <summary>

@@ -23,6 +23,10 @@ public class SpriteEntity
     private readonly SpriteEntityData _data;
 
     private readonly List<SpriteAnimationComponent> _animations = [];
+
+    // The sprite's own angle (as loaded, or as an Angle animation set it), and the angle last shown.
+    private float _spriteAngle;
+    private float _shownAngle;
     #endregion
 
     #region Properties
@@ -106,15 +110,19 @@ public class SpriteEntity
     /// <inheritdoc/>
     protected override void OnApplyTransform(Gorgon2D renderer, Camera camera)
     {
-        // The angle is captured before ApplyTransform so it can be added to the transform's angle
-        // below, instead of being replaced by it.
-        float originalAngle = Sprite.Sprite.Angle;
+        // The sprite's own angle is captured before ApplyTransform so it can be added to the
+        // transform's angle below, instead of being replaced by it. An angle still as last shown
+        // already holds the transform's angle, so the own angle kept from before is used.
+        if (Sprite.Sprite.Angle != _shownAngle)
+        {
+            _spriteAngle = Sprite.Sprite.Angle;
+        }
         Sprite.Sprite.ApplyTransform(Transform, camera, Sprite.Size);
         
         // Premultiplies the tint by its alpha. For example, a tint of (1, 0.5, 0) with alpha 0.5
         // becomes (0.5, 0.25, 0) with alpha 0.5.
         Sprite.Sprite.Color = new GorgonColor((Sprite.Tint * Sprite.Tint.Alpha), Sprite.Tint.Alpha);
-        Sprite.Sprite.Angle = originalAngle + Transform.Angle;
+        Sprite.Sprite.Angle = _shownAngle = _spriteAngle + Transform.Angle;
         Sprite.Sprite.Scale = Sprite.Scale * Transform.Scale;
 
         UpdateBoundingBoxes(renderer);
