@@ -1,6 +1,9 @@
 using System.Drawing;
 using System.Numerics;
+using System.Reflection;
 using Gorgon.Graphics;
+using Gorgon.Graphics.Core;
+using Gorgon.Renderers;
 using SpacePewPew.Components;
 using SpacePewPew.Components.Code;
 using SpacePewPew.Effects;
@@ -131,5 +134,38 @@ public class LayerTests
 
         layer.SubLayers[1].ClearColor = null;
         Assert.Equal(shown, Background());
+    }
+
+    // Sprites are drawn in the order of their sort keys (SpriteComponent.Id): Z order, texture, blend, depth, position.
+    [Fact]
+    public void SpriteSortKeysSeparateTexturesAndPutNearerSpritesLast()
+    {
+        using var host = EngineHost.Start(attach: false);
+        Ship player = host.Ship("Player");
+        SpriteComponent lights = player.LightsSprite, engine = player.EngineSprite;
+        engine.BlendingMode = lights.BlendingMode;
+        engine.ZOrder = lights.ZOrder;
+        engine.RenderDepth = lights.RenderDepth;
+
+        // Two textures whose IDs differ only in the lowest bit.
+        GorgonTexture2DView Texture() => GorgonRenderTarget2DView.CreateRenderTarget(host.Graphics, new GorgonTexture2DInfo(1, 1, Gorgon.Graphics.BufferFormat.R8G8B8A8_UNorm)).GetShaderResourceView();
+        GorgonTexture2DView first = Texture();
+        while (first.Texture.TextureID % 4 != 0)
+        {
+            first = Texture();
+        }
+        FieldInfo sprite = typeof(SpriteComponent).GetField("Sprite", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        ((GorgonSprite)sprite.GetValue(lights)).Texture = first;
+        ((GorgonSprite)sprite.GetValue(engine)).Texture = Texture();
+
+        Assert.True(lights.Id < engine.Id, $"Sort keys {lights.Id:x} and {engine.Id:x}.");
+
+        // With the same texture, the farther sprite (larger Z) is drawn first; the Defender stays at Z 0.
+        SpriteComponent near = host.Ship("Defender").EngineSprite;
+        near.ZOrder = engine.ZOrder;
+        near.BlendingMode = engine.BlendingMode;
+        ((GorgonSprite)sprite.GetValue(near)).Texture = ((GorgonSprite)sprite.GetValue(engine)).Texture;
+        player.Transform.LocalPosition = new Vector3(0, 0, 100);
+        Assert.True(engine.Id < near.Id, $"Sort keys {engine.Id:x} and {near.Id:x}.");
     }
 }

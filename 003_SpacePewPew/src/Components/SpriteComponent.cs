@@ -113,19 +113,19 @@ public class SpriteComponent : Component, IComponentId
 	{
 		get
 		{
-			// Depth maps Z in [0, 16384) to 24 bits, e.g. Z 8192 gives 0x800000; non-depth sprites
-			// invert Z so the ordering runs the other way.
-			uint pos = ((uint)((RenderDepth ? Entity.Transform.Position.Z : 16384.0f - Entity.Transform.Position.Z) / 16384.0f * 0x1000000)) & 0xffffff;
-			// Bits 0 and 1 of the texture ID are masked off before shifting, so the ID lands above
-			// the blend bits without overlapping them.
-			ulong atlasID = ((ulong)Sprite.Texture.Texture.TextureID & 0x3fffffc) << 34;
+			// Depth maps Z in [0, 16384) to 24 bits, e.g. Z 8192 gives 0x7fffff; non-depth sprites
+			// invert Z so the ordering runs the other way, and Z 0 gives 0xffffff.
+			uint pos = ((uint)((RenderDepth ? Entity.Transform.Position.Z : 16384.0f - Entity.Transform.Position.Z) / 16384.0f * 0xffffff)) & 0xffffff;
+			// The low 23 bits of the texture ID land in bits 35 to 57, between the blend bits and
+			// the Z order bits, without overlapping either.
+			ulong atlasID = ((ulong)Sprite.Texture.Texture.TextureID & 0x7fffff) << 35;
 			// Sort key layout from high to low is Z order (6 bits), texture, blend mode, depth
 			// flag at bit 30, then position (24 bits), so sorting groups by layer before texture.
 			ulong result = ((ulong)ZOrder & 0x3f) << 58; // 6 bits
-			result |= atlasID; // 26 bits
-			// Blend mode must fit in 2 bits; a larger enum value would spill into the texture
+			result |= atlasID; // 23 bits
+			// Blend mode must fit in 3 bits; a larger enum value would spill into the texture
 			// bits.
-			result |= (((ulong)(int)BlendingMode)) << 32; // 2 bits
+			result |= (((ulong)(int)BlendingMode)) << 32; // 3 bits
 			if (RenderDepth)
 			{
 				result |= (((ulong)1) << 30);

@@ -262,16 +262,29 @@ internal class ShaderEffectCache
                 throw new GorgonException(GorgonResult.CannotCreate, $"The effect shader '{shaderData.Name}' was not created successfully.");                
             }
 
-            // Precache the shaders so we don't have to do it for each effect instance.
-            if(existing.instances <= 0)
+            try
             {
-                // Precache runs once, when the shared shader has no users, so later effects of
-                // this type reuse its compiled shaders.
-                existing.effect.Precache();
-            }
+                // Precache the shaders so we don't have to do it for each effect instance.
+                if(existing.instances <= 0)
+                {
+                    // Precache runs once, when the shared shader has no users, so later effects of
+                    // this type reuse its compiled shaders.
+                    existing.effect.Precache();
+                }
 
-            effect = CreateEffect(shaderData, existing.effect);
-            effect.InitializeProperties();
+                effect = CreateEffect(shaderData, existing.effect);
+                effect.InitializeProperties();
+            }
+            catch
+            {
+                // A new shared shader is not in the pool yet, so nothing else would dispose it.
+                if (existing.instances <= 0)
+                {
+                    existing.effect.Dispose();
+                }
+
+                throw;
+            }
 
             // The count is only increased after CreateEffect and InitializeProperties succeed.
             _effectPool[shadeType] = (existing.effect, existing.instances + 1);

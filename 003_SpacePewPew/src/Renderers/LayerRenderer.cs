@@ -178,8 +178,10 @@ class LayerRenderer
             }
             else if (!_renderer.IsRendering)
             {
-                batchState = BlendModes.ModulatedAlphaBlend;
-                _renderer.Begin();
+                // A clear colour fill or a depth switch ended the batch, so it restarts with this
+                // layer's blend and depth state.
+                _renderer.Begin((component.WriteDepth is null) ? (BlendModesExtensions.Get2DBatchState(component.BlendingMode))
+                    : BlendModesExtensions.Get2DBatchState(component.BlendingMode, false));
             }
 
             _renderer.DrawSprite(_sprite);

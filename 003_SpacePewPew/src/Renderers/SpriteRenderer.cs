@@ -54,7 +54,7 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
             SpriteComponent obj = depthSprites[i];
 
             // We have changed to a new shader, or (in the case of pixel shaders) we changed the buffer data.
-            if ((lastObj is null) || (shader != lastObj.Shader) || (!obj.ShaderSettingsEquals(lastObj)))
+            if ((lastObj is null) || (shader != obj.Shader) || (!obj.ShaderSettingsEquals(lastObj)))
             {
                 // The open shader and renderer batch are closed before the next Begin.
                 shader?.End();

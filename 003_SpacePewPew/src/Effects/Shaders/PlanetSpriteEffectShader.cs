@@ -56,10 +56,10 @@ public class PlanetSpriteEffectShader
     private GorgonRenderTargetView? _originalTarget;
     private bool _initialized;
     /// <summary>
-    /// The normal and specular indices last written to _params. BeginLit only uploads when they
-    /// change, so a first call with (0, 0) writes nothing.
+    /// The normal and specular indices last written to _params, or null before the first upload.
+    /// BeginLit only uploads when they change.
     /// </summary>
-    private (int sphereNormal, int sphereSpecular) _indices = (0, 0);
+    private (int sphereNormal, int sphereSpecular)? _indices;
     private GorgonConstantBufferView? _planetSettingsBuffer;
     private EffectState _state;
     #endregion
@@ -89,6 +89,7 @@ public class PlanetSpriteEffectShader
         GorgonPixelShader? pixelSphereGBufferShader = Interlocked.Exchange(ref _pixelSphereGBufferShader, null);
         GorgonPixelShader? pixelGBufferShader = Interlocked.Exchange(ref _pixelGBufferShader, null);
         Interlocked.Exchange(ref _pixelSphereShader, null)?.Dispose();
+        Interlocked.Exchange(ref _vertexShader, null)?.Dispose();
         planetSettings?.Dispose();
         parms?.Dispose();
         pixelSphereGBufferShader?.Dispose();
@@ -116,10 +117,10 @@ public class PlanetSpriteEffectShader
                 .ResetShader(ShaderType.Vertex)
                 .Build(BatchStateAllocator);
 
-            // Only alpha is written, so colour targets keep their contents. Depth is still written
-            // according to the depth state passed in.
+            // No colour channel is written, so colour targets keep their contents. Depth is still
+            // written according to the depth state passed in.
             _sphereDepthOnlyState = builders.BatchBuilder.BlendState(blendBuilder.ResetTo(GorgonBlendState.Default)
-                .WriteMask(WriteMask.Alpha))
+                .WriteMask((WriteMask)0))
                 .Build(BatchStateAllocator);
         }
 
@@ -231,10 +232,10 @@ public class PlanetSpriteEffectShader
     public void Resize(int width, int height)
     {
         // Unbinds the diffuse target first, so it is not bound while the g-buffer resizes its
-        // targets.
+        // targets. The depth/stencil view stays bound for the g-buffer pass.
         if (_graphics.RenderTargets[0] == GBuffer.DiffuseTarget)
         {
-            _graphics.SetRenderTarget(null!, null!);
+            _graphics.SetRenderTarget(null!, _graphics.DepthStencilView);
         }
 
         GBuffer.Resize(width, height);
@@ -295,8 +296,9 @@ public class PlanetSpriteEffectShader
         }
 
         _state = EffectState.GBufferSphere;
-        // The constant buffer is only rewritten when either index differs from the last upload.
-        if ((normalIndex != _indices.sphereNormal) || (specularIndex != _indices.sphereSpecular))
+        // The constant buffer is written on the first call, then only when either index differs
+        // from the last upload.
+        if (_indices != (normalIndex, specularIndex))
         {
             // Update the buffer.
             var bufferData = new Vector4(normalIndex, specularIndex, 3, 0);
