@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Gorgon.Timing;
 using SpacePewPew.Components.Code;
 using SpacePewPew.Entities;
+using SpacePewPew.Mapping.Data;
 
 namespace SpacePewPew.Tests;
 
@@ -130,6 +131,16 @@ public class ShipTests
                 return engine.CurrentSpeed == target;
             }, 100));
         }
+
+        // Damage that drops the top speed below the target holds the ship at the top speed, frame after frame.
+        engine.TargetSpeed = 3;
+        ship.ShipConfiguration.MaxVelocity = 2;
+        int atTop = 0;
+        Assert.True(host.RunUntil(() =>
+        {
+            Assert.True(engine.CurrentSpeed <= 2, $"speed {engine.CurrentSpeed}");
+            return (engine.CurrentSpeed == 2) && (++atTop == 10);
+        }, 100));
 
         engine.TargetSpeed = 100000;
         host.RunUntil(() => true, 1);
@@ -304,6 +315,23 @@ public class ShipTests
         Assert.False(player.Status.IsCloaked);
 
         host.PewPew.UnloadMap();
+        Assert.False(big.ShipConfiguration.HasCloak);
+    }
+
+    [Fact]
+    public void CloakOnAShipWithoutADisplacementSpriteLetsTheFramesRun()
+    {
+        using var host = EngineHost.Start(attach: false);
+        // The big ship's template, less its displacement sprite, is applied before its cloak starts.
+        Ship big = host.Ship("BigShip");
+        ShipData data = host.Loader.GetMapData<ShipData>("/Ships/Big.ppMapShip");
+        data.DisplaceSprite = null;
+        big.UpdateFromTemplate(data);
+        host.Attach();
+
+        int frames = host.Frames;
+        host.RunUntil(() => false, 10);
+        Assert.Equal(frames + 10, host.Frames);
         Assert.False(big.ShipConfiguration.HasCloak);
     }
 }

@@ -140,7 +140,9 @@ public class SpriteAnimationComponent
 
         _data.Animations = new string[data.Animations.Length];
         Array.Copy(data.Animations, _data.Animations, _data.Animations.Length);
-        // Loading adds to the existing dictionary without clearing it, so old animations remain.
+        // The old animations are dropped first, so the dictionary matches the new name list.
+        Current = null;
+        _animations.Clear();
         LoadAnimations(data, resources);
     }
     #endregion

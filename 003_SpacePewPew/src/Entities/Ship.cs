@@ -155,8 +155,8 @@ public class Ship
     /// </summary>
     private void UpdateBoundingBoxes(Gorgon2D renderer)
     {
-        // Starts as empty. If the hull sprite is inactive, the union begins from an empty
-        // rectangle at the origin and so still takes in that point.
+        // Starts as empty. The first active sprite's bounds replace it, so an inactive hull does
+        // not pull the origin into the union.
         RectangleF calculatedBounds = RectangleF.Empty;
 
         if (ShipSprite.IsActive)
@@ -169,21 +169,21 @@ public class Ship
         {
             RectangleF lightBounds = renderer.MeasureSprite(LightsSprite.Sprite);
             Aabb.ComponentBounds[LightsSprite] = lightBounds;
-            calculatedBounds = RectangleF.Union(calculatedBounds, lightBounds);
+            calculatedBounds = calculatedBounds.IsEmpty ? lightBounds : RectangleF.Union(calculatedBounds, lightBounds);
         }
 
         if ((EngineSprite is not null) && (EngineSprite.IsActive))
         {
             RectangleF engineBounds = renderer.MeasureSprite(EngineSprite.Sprite);
             Aabb.ComponentBounds[EngineSprite] = engineBounds;
-            calculatedBounds = RectangleF.Union(calculatedBounds, engineBounds);
+            calculatedBounds = calculatedBounds.IsEmpty ? engineBounds : RectangleF.Union(calculatedBounds, engineBounds);
         }
 
         if ((DisplaceSprite is not null) && (DisplaceSprite.IsActive))
         {
             RectangleF displaceBounds = renderer.MeasureSprite(DisplaceSprite.Sprite);
             Aabb.ComponentBounds[DisplaceSprite] = displaceBounds;
-            calculatedBounds = RectangleF.Union(calculatedBounds, displaceBounds);
+            calculatedBounds = calculatedBounds.IsEmpty ? displaceBounds : RectangleF.Union(calculatedBounds, displaceBounds);
         }
 
         Aabb.Bounds = calculatedBounds;

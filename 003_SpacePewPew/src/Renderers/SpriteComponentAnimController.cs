@@ -215,6 +215,7 @@ internal class SpriteComponentAnimController
         RegisterTrack(OpacityTrack);
         RegisterTrack(AngleTrack);
         RegisterTrack(TextureCoordinatesTrack);
+        RegisterTrack(TextureArrayIndexTrack);
         RegisterTrack(ColorTrack);
         RegisterTrack(TextureTrack);
         RegisterTrack(AnchorTrack);

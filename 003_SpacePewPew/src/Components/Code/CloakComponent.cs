@@ -68,7 +68,12 @@ public class CloakComponent
 	/// </remarks>
 	protected override void OnVariableUpdate(float frameDelta)
 	{
-		// Throws a null reference when initialization found no displacement sprite.
+		// Initialization found no displacement sprite to shimmer.
+		if (_displaceSprite is null)
+		{
+			return;
+		}
+
 		_displaceSprite.Strength = _cloakAmount;
 		_displaceSprite.ChromaticAberrationScale = _cloakChroma;
 	}

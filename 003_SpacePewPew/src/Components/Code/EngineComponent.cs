@@ -202,9 +202,10 @@ public class EngineComponent
         else
         {
             CurrentSpeed += Ship.ShipConfiguration.MaxAccel * timeDelta;
-            if (CurrentSpeed > TargetSpeed)
+            // Stops at MaxVelocity when damage has lowered it below the target.
+            if (CurrentSpeed > TargetSpeed.Min(Ship.ShipConfiguration.MaxVelocity))
             {
-                CurrentSpeed = TargetSpeed;
+                CurrentSpeed = TargetSpeed.Min(Ship.ShipConfiguration.MaxVelocity);
                 _accelDirection = AccelDirection.Stopped;
             }
         }
