@@ -1,4 +1,5 @@
 using Gorgon.Core;
+using Gorgon.Renderers;
 using SpacePewPew.Components.Code;
 using SpacePewPew.Entities;
 
@@ -87,6 +88,15 @@ public class MapLoadTests
         resources.Dispose();
         Assert.Equal(3, map.Ships.Count);
         Assert.IsType<GorgonException>(second!.Exception!.InnerException);
+
+        // Two overlapping requests for a sprite that is not cached share the one that lands first (tried a few times, as
+        // the first load may end before the second request starts).
+        for (int i = 0; i < 5; ++i)
+        {
+            host.Resources.SpriteCache.Clear();
+            GorgonSprite[] sprites = EngineHost.Await(() => Task.WhenAll(host.Resources.SpriteCache.GetSpriteAsync("/Sprites/Ring.gorSprite"), host.Resources.SpriteCache.GetSpriteAsync("/Sprites/Ring.gorSprite")));
+            Assert.Same(sprites[0], sprites[1]);
+        }
     }
 
     [Fact]

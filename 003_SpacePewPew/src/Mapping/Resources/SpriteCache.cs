@@ -66,21 +66,26 @@ internal class SpriteCache
         /// <summary>
         /// Function to remove a user from this item.
         /// </summary>
-        public void RemoveUser()
+        /// <returns>The number of users left after this one.</returns>
+        public int RemoveUser()
         {
             // Extra returns would push the count below zero; it is clamped to zero so a later
             // AddUser starts from one.
-            if (Interlocked.Decrement(ref _userCount) < 0)
+            int count = Interlocked.Decrement(ref _userCount);
+            if (count < 0)
             {
                 Interlocked.Exchange(ref _userCount, 0);
+                count = 0;
             }
 
             // At zero users the sprite reference is dropped, and lookups treat the entry as absent
             // from then on.
-            if (_userCount == 0)
+            if (count == 0)
             {
                 Sprite = null;
             }
+
+            return count;
         }
         #endregion
 
@@ -142,10 +147,10 @@ internal class SpriteCache
         // needed below.
         GorgonSprite? sprite = entry.Sprite;
 
-        entry.RemoveUser();
         // Example: three users, one return, leaves two; the entry stays and the texture is not
-        // returned.
-        if (entry.UserCount != 0)
+        // returned. The count left by this return is used, so two returns at once can't both
+        // see zero.
+        if (entry.RemoveUser() != 0)
         {
             GorgonApplication.Log.Print($"Sprite '{name}' has {entry.UserCount} users remaining. Will stay in cache.", LoggingLevel.Verbose);
             return;
@@ -223,11 +228,13 @@ internal class SpriteCache
         GorgonSprite result = await _loader.LoadSpriteAsync(name);
         entry = new CacheEntry(name, result);
 
-        // A concurrent load of the same name can add first during the await; that loses here with
-        // an exception.
+        // A concurrent load of the same name can add first during the await; its entry is used,
+        // and the texture loaded here goes back.
         if (!_sprites.TryAdd(name, entry))
         {
-            throw new ArgumentException($"A sprite with the name '{name}' is already cached.", nameof(name));
+            _loader.TextureCache.ReturnTexture(result.Texture.Texture);
+            entry = _sprites[name];
+            result = entry.Sprite!;
         }
 
         entry.AddUser();
