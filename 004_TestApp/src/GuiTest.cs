@@ -116,11 +116,14 @@ namespace TestApp {
                 draw.DrawFilledEllipse(new RectangleF(pos.X - radius.Width, pos.Y - radius.Height, size2.Width, size2.Height), item.Radar.Color * item.Radar.Color.Alpha);
             }
 
-            // Index 0 is skipped; the loop treats it as the player's ship, which is drawn
-            // separately as the white dot.
+            // The player's ship is skipped; it is drawn separately as the white dot.
             if (CurrentMap.Ships.Count > 1) {
-                for (int i = CurrentMap.Ships.Count - 1; i >= 1; i--) {
+                for (int i = CurrentMap.Ships.Count - 1; i >= 0; i--) {
                     Ship item = CurrentMap.Ships[i];
+                    if (item == _mainShipEntity) {
+                        continue;
+                    }
+
                     ShipFaction faction = item.Status.Faction;
                     ShipFaction mainFaction = _mainShipEntity.Status.Faction;
 

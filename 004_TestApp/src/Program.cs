@@ -155,9 +155,11 @@ internal static class Program
 
             await _mainWindow.EndLoadAsync();
             
-            // The window may have been closed while loading, and the game is then not started.
+            // The window may have been closed while loading, and the game is then not started and
+            // the loaded resources are released.
             if (_mainWindow.IsClosing)
             {
+                resources.Dispose();
                 return;
             }
 

@@ -74,6 +74,9 @@ public class MapController
         CallShutdown();
         // Remove entities from common lists.
         UnloadResources();
+        // The map may outlive this controller, so its handlers are detached.
+        Map.Cameras.CollectionChanged -= Cameras_CollectionChanged;
+        Map.RenderQueues.CollectionChanged -= RenderQueues_CollectionChanged;
         // This is the same instance as Resources.TextureCache, so disposing it also disposes the
         // cache held by Resources.
         _textureCache.Dispose();

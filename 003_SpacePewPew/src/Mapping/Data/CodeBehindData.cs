@@ -33,7 +33,8 @@ public class CodeBehindData
     }
 
     /// <inheritdoc/>
-    public override int GetHashCode() => 281.GenerateHash(Assembly).GenerateHash(ClassName);
+    // Hashed in upper case, as Equals ignores case.
+    public override int GetHashCode() => 281.GenerateHash(Assembly.ToUpperInvariant()).GenerateHash(ClassName.ToUpperInvariant());
 
     /// <summary>
     /// Property to return the assembly or library containing the class referenced as a code behind.

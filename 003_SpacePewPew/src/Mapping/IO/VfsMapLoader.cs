@@ -137,7 +137,7 @@ public sealed class VfsMapLoader
     /// <param name="textureCache">The texture cache to use when loading.</param>
     /// <returns>A new <see cref="IGorgonContentLoader"/> object.</returns>
     public IGorgonContentLoader CreateContentLoader(Gorgon2D renderer, GorgonTextureCache<GorgonTexture2D> textureCache) =>
-        _fileSystem.CreateContentLoader(_renderer, textureCache);
+        _fileSystem.CreateContentLoader(renderer, textureCache);
 
     /// <summary>
     /// A function to return a writable stream to the file system.
