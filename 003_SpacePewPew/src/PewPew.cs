@@ -500,6 +500,8 @@ public sealed partial class PewPew
     private void LateRenderQueue(RenderQueueTarget queue, GorgonTexture2DView composite, CameraTarget camQueue)
     {
         queue.Begin();
+        // The target is recorded so CompositeQueues ends it with the other queue targets.
+        _allocatedRenderTargets.Add(queue);
 
         // Nothing to render.
         if ((queue.Target is null) || (!queue.Queue.HasData) || (!queue.Queue.IsEnabled))
@@ -910,9 +912,9 @@ public sealed partial class PewPew
     /// <summary>
     /// Function to retrieve the list of queue targets for a given camera.
     /// </summary>
-    /// <param name="camTarget">The camera target being used to render with.</param>
+    /// <param name="camTarget">The camera target being used to render with. When the queues are rebuilt, this is replaced with the camera's new target.</param>
     /// <param name="currentMap">The current map being rendered.</param>
-    private IReadOnlyList<RenderQueueTarget> GetQueueTargets(CameraTarget camTarget, Mapping.Map currentMap)
+    private IReadOnlyList<RenderQueueTarget> GetQueueTargets(ref CameraTarget camTarget, Mapping.Map currentMap)
     {
         // Cameras without registered queues get an empty list, so nothing is rendered for them.
         if ((!_renderQueues.TryGetValue(camTarget.Camera, out List<RenderQueueTarget>? queueTargets))
@@ -921,7 +923,7 @@ public sealed partial class PewPew
             return [];
         }
 
-        if (!RenderQueueUpdater.CameraRenderQueuesNeedUpdate(camTarget.Camera, queueTargets))
+        if (!RenderQueueUpdater.CameraRenderQueuesNeedUpdate(camTarget.Camera, queueTargets, currentMap.RenderQueues))
         {
             return queueTargets;
         }
@@ -934,6 +936,10 @@ public sealed partial class PewPew
         CreateCameraQueueTarget(camTarget.Camera);
 
         queueTargets = _renderQueues[camTarget.Camera];
+        // The old camera target was disposed above, so the caller renders into its replacement,
+        // which is ended with the other camera targets after presenting.
+        camTarget = _cameraTargets[camTarget.Camera];
+        _allocatedCameraTargets.Add(camTarget);
         camTarget.Begin();
 
         return queueTargets;
@@ -1051,7 +1057,7 @@ public sealed partial class PewPew
             Span<SpriteComponent> culled = _culler.Cull(outputRegion, _currentMap.Map.SpriteComponents);
             // The queue targets may be rebuilt here when a camera's queues have changed. That is
             // why they are fetched after Begin and before UpdateQueues.
-            IReadOnlyList<RenderQueueTarget> queueTargets = GetQueueTargets(queueCamTarget, _currentMap.Map);
+            IReadOnlyList<RenderQueueTarget> queueTargets = GetQueueTargets(ref queueCamTarget, _currentMap.Map);
             RenderQueueUpdater.UpdateQueues(_currentMap.Map, queueTargets, culled);
 
             RenderDepthOnly(_currentMap.Map, queueCamTarget);
@@ -1067,7 +1073,7 @@ public sealed partial class PewPew
 
         ProcessEntityTransforms(CurrentCamera, _currentMap.Map);
         Span<SpriteComponent> culledSprites = _culler.Cull(rect, _currentMap.Map.SpriteComponents);
-        IReadOnlyList<RenderQueueTarget> targets = GetQueueTargets(camTarget, _currentMap.Map);
+        IReadOnlyList<RenderQueueTarget> targets = GetQueueTargets(ref camTarget, _currentMap.Map);
         RenderQueueUpdater.UpdateQueues(_currentMap.Map, targets, culledSprites);
         RenderDepthOnly(_currentMap.Map, camTarget);
         Render(camTarget, _currentMap.Map, targets);
@@ -1763,6 +1769,13 @@ public sealed partial class PewPew
         // after calling here.
         ManualPresentation = true;
 
+        // The previous swap chain's resize events no longer reach the engine.
+        if (_screen is not null)
+        {
+            _screen.SwapChainResizing -= Screen_SwapChainResizing;
+            _screen.SwapChainResized -= Screen_SwapChainResized;
+        }
+
         _screen = swapChain;
         _displayControl = swapChain.Window;
 
@@ -1802,8 +1815,8 @@ public sealed partial class PewPew
             }
         }
 
-        // These handlers are added on every call. Calling this twice with the same swap chain
-        // subscribes them twice.
+        // These handlers are added on every call, after those of the previous swap chain were
+        // removed above, so calling this twice with the same swap chain subscribes them once.
         _screen.SwapChainResizing += Screen_SwapChainResizing;
         _screen.SwapChainResized += Screen_SwapChainResized;
     }
@@ -1832,6 +1845,20 @@ public sealed partial class PewPew
             // Otherwise, match the size of the control and stay windowed.
             mode = new GorgonVideoMode(_displayControl.ClientSize.Width, _displayControl.ClientSize.Height, mode.Format);
             fullScreen = false;
+        }
+
+        // A swap chain from an earlier call is let go first, so its resize events no longer reach
+        // the engine. One made here is disposed as Dispose does.
+        if (_screen is not null)
+        {
+            _screen.SwapChainResizing -= Screen_SwapChainResizing;
+            _screen.SwapChainResized -= Screen_SwapChainResized;
+
+            if (_swapOwner)
+            {
+                _screen.ExitFullScreen();
+                _screen.Dispose();
+            }
         }
 
         _screen = new GorgonSwapChain(_graphics, _displayControl, new GorgonSwapChainInfo(mode.Width, mode.Height, mode.Format)

@@ -157,6 +157,60 @@ public class DisplayTests
     }
 
     [Fact]
+    public void ChangingACameraQueueListRelinksItsQueuesAndRendersThem()
+    {
+        using var host = EngineHost.Start(attach: false);
+        Camera pan = host.Map.Cameras.First(item => item.Name == "Pan Camera");
+        GuiItem hud = host.Map.GuiItems[0];
+        var counter = new DrawCounter(hud, host.Graphics);
+        ((List<CodeBehindComponent>)hud.Code).Insert(0, counter);
+        host.Attach();
+        GorgonTiming.TimeScale = 0;
+        Assert.True(host.RunUntil(() => true, 1));
+
+        long Draws(params string[] names)
+        {
+            pan.QueueNames = names;
+            Assert.True(host.RunUntil(() => true, 2));
+            Assert.Equal(names, pan.RenderQueues.Select(item => item.Name));
+            return counter.Draws;
+        }
+
+        // A dropped name rebuilds the camera's targets in the middle of its frame.
+        long planets = Draws("Planets");
+        // A name added for a queue of the map brings that queue into the camera's picture.
+        Assert.True(Draws("Planets", "Ships") > planets, "The added queue is not drawn.");
+    }
+
+    [Fact]
+    public void SettingTheModeAgainLetsGoOfTheOldSwapChain()
+    {
+        using var host = EngineHost.Start();
+        IEngine engine = host.PewPew;
+        int resized = 0;
+        engine.WindowResized += (_, _) => ++resized;
+        var mode = new GorgonVideoMode(800, 600, BufferFormat.R8G8B8A8_UNorm);
+        host.PewPew.SetMode(ref mode, false);
+        Assert.True(host.RunUntil(() => true, 1));
+        resized = 0;
+
+        host.Form.ClientSize = new Size(1024, 512);
+        Assert.True(host.RunUntil(() => true, 1));
+
+        Assert.Equal(1, resized);
+        Assert.Single(host.Graphics.LocateResourcesByType<GorgonTexture2D>(), item => item.Name == "PewPew SwapChain back buffer");
+
+        // A host's swap chain handed over twice tells of each resize once.
+        using var swapChain = new GorgonSwapChain(host.Graphics, host.Form, new GorgonSwapChainInfo(1024, 512, BufferFormat.R8G8B8A8_UNorm));
+        host.PewPew.SetMode(swapChain);
+        host.PewPew.SetMode(swapChain);
+        resized = 0;
+        host.Form.ClientSize = new Size(800, 600);
+        Assert.True(host.RunUntil(() => true, 1));
+        Assert.Equal(1, resized);
+    }
+
+    [Fact]
     public void DesignTimeDrawsNoGuiOnlyTaggedCamerasAndKeepsHiddenSprites()
     {
         using var host = EngineHost.Start(attach: false);

@@ -86,10 +86,10 @@ class PostProcessor :
 
         foreach (Quality quality in _qualities)
         {
-            // Stops at the first quality with no compositor, so later qualities are not cleared.
+            // A quality with no compositor is skipped, so later qualities are still cleared.
             if (!(_compositors.TryGetValue((quality, queue), out var compositor)))
             {
-                return;
+                continue;
             }
 
             compositor.Clear();
@@ -98,8 +98,20 @@ class PostProcessor :
 
     public void Load(Entities.Camera camera)
     {
-        // Loading the same camera again replaces its queue. The old queue's compositors stay keyed
-        // under the old queue object.
+        // Loading the same camera again replaces its queue, so the old queue's compositors are
+        // disposed and removed first.
+        if (_cameraQueues.TryGetValue(camera, out RenderQueue oldQueue))
+        {
+            foreach (Quality quality in _qualities)
+            {
+                if (_compositors.TryGetValue((quality, oldQueue), out var oldCompositor))
+                {
+                    oldCompositor.Dispose();
+                    _compositors.Remove((quality, oldQueue));
+                }
+            }
+        }
+
         RenderQueue queue = new(new RenderQueueData
         {
             Name = camera.Name + " Camera Internal Queue",
@@ -173,9 +185,11 @@ class PostProcessor :
                     postProcessEffect.Pass.Enabled = postProcessEffect.IsEnabled;
                 }
 
-                // No actual effects were added to the pass.
+                // No actual effects were added to the pass, so the compositor is dropped.
                 if (compositor.Count == 0)
                 {
+                    compositor.Dispose();
+                    _compositors.Remove((quality, queue));
                     continue;
                 }
 
@@ -193,9 +207,16 @@ class PostProcessor :
     #region IDisposable
     public void Dispose()
     {
-        // Compositors are cleared here, but not disposed.
+        // Compositors are cleared, then disposed and removed.
         UnloadRenderQueues();
         UnloadCameraQueues();
+
+        foreach (Gorgon2DCompositor compositor in _compositors.Values)
+        {
+            compositor.Dispose();
+        }
+
+        _compositors.Clear();
     }
     #endregion
 }

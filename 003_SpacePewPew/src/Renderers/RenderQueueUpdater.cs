@@ -173,10 +173,11 @@ internal static class RenderQueueUpdater
     /// </summary>
     /// <param name="camera">The camera containing the names and the linked queues.</param>
     /// <param name="targetList">The list of linked queues to compare against.</param>
+    /// <param name="renderQueues">The render queues available in the map.</param>
     /// <returns>
     /// <b>true</b> if the names need updating, or <b>false</b> if not.
     /// </returns>
-    public static bool CameraRenderQueuesNeedUpdate(Camera camera, List<RenderQueueTarget> targetList)
+    public static bool CameraRenderQueuesNeedUpdate(Camera camera, List<RenderQueueTarget> targetList, IReadOnlyList<RenderQueue> renderQueues)
     {
         int matches = 0;
 
@@ -191,8 +192,9 @@ internal static class RenderQueueUpdater
         for (int i = 0; i < camera.QueueNames.Count; ++i)
         {
             string name = camera.QueueNames[i];
+            int j;
 
-            for (int j = 0; j < targetList.Count; ++j)
+            for (j = 0; j < targetList.Count; ++j)
             {
                 if (!string.Equals(name, targetList[j].Queue.Name, StringComparison.OrdinalIgnoreCase))
                 {
@@ -201,6 +203,13 @@ internal static class RenderQueueUpdater
 
                 matches++;
                 break;
+            }
+
+            // A name that no target carries needs an update when the map has a queue by that name.
+            // A name for a queue the map lacks is skipped by the relink anyway.
+            if ((j == targetList.Count) && (renderQueues.Select(item => item.Name).Contains(name, StringComparer.OrdinalIgnoreCase)))
+            {
+                return true;
             }
         }
 
