@@ -328,8 +328,7 @@ public class Ship
         {
             if (Shields is null)
             {
-                // Unlike the constructor, components created here do not call
-                // LoadShaderFromResources.
+                // Created as in the constructor.
                 Shields = new ShieldComponent(this, new ShieldComponentData(newData.Shields), _resources);
             }
             else
@@ -461,7 +460,7 @@ public class Ship
 
         // Load our ship's textures.
         ShipSprite = LitSpriteComponent.Create(this, data.ShipSprite, resources);
-        // Only sprites created here in the constructor load their shaders from resources.
+        // Create has already loaded the sprite's shader from resources; this loads it again.
         ShipSprite.LoadShaderFromResources(resources);
         ShipConfiguration = new ShipConfigurationComponent(this, data.ShipConfiguration);
 
