@@ -166,22 +166,16 @@ class LayerRenderer
                 _sprite.Color = component.Tint;
             }
 
-            // Changing blend mode requires a new batch. Depth-writing layers get the batch state
-            // overload that passes false.
-            if (batchState != component.BlendingMode)
+            // Changing blend mode requires a new batch, and a clear colour fill or a depth switch
+            // ended the batch; either way it restarts with this layer's blend and depth state.
+            // Depth-writing layers get the batch state overload that passes false.
+            if ((batchState != component.BlendingMode) || (!_renderer.IsRendering))
             {
                 _renderer.End();
 
                 _renderer.Begin((component.WriteDepth is null) ? (BlendModesExtensions.Get2DBatchState(component.BlendingMode))
                     : BlendModesExtensions.Get2DBatchState(component.BlendingMode, false));
                 batchState = component.BlendingMode;
-            }
-            else if (!_renderer.IsRendering)
-            {
-                // A clear colour fill or a depth switch ended the batch, so it restarts with this
-                // layer's blend and depth state.
-                _renderer.Begin((component.WriteDepth is null) ? (BlendModesExtensions.Get2DBatchState(component.BlendingMode))
-                    : BlendModesExtensions.Get2DBatchState(component.BlendingMode, false));
             }
 
             _renderer.DrawSprite(_sprite);
