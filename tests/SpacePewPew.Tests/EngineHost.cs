@@ -186,12 +186,7 @@ public sealed class EngineHost : IDisposable
         _keys.Add((process, args));
         process.WaitForExit();
         bool down = args.StartsWith("keydown");
-        var watch = Stopwatch.StartNew();
-        while (Input.IsKeyPressed(key) != down)
-        {
-            Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the key state.");
-            Thread.Sleep(1);
-        }
+        WaitFor(() => Input.IsKeyPressed(key) == down, args);
     }
 
     /// <summary>Puts the cursor at <paramref name="at"/> in the form and presses or releases a button with xdotool ("mousedown 1" or "mouseup 1"), then waits until the engine's input sees <paramref name="button"/> so.</summary>
@@ -199,10 +194,17 @@ public sealed class EngineHost : IDisposable
     {
         System.Drawing.Point screen = Form.PointToScreen(at);
         Process.Start(new ProcessStartInfo("xdotool", $"mousemove {screen.X} {screen.Y} {args}") { UseShellExecute = false })!.WaitForExit();
+        bool down = args.StartsWith("mousedown");
+        WaitFor(() => Input.IsMouseButtonPressed(button) == down, args);
+    }
+
+    // Waits until the input sees what 'xdotool args' did. Window messages are pumped, as the mouse buttons come from them.
+    private static void WaitFor(Func<bool> reached, string args)
+    {
         var watch = Stopwatch.StartNew();
-        while (Input.IsMouseButtonPressed(button) != args.StartsWith("mousedown"))
+        while (!reached())
         {
-            Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the button state.");
+            Assert.True(watch.Elapsed.TotalSeconds < 30, $"'xdotool {args}' never reached the input state.");
             Application.DoEvents();
             Thread.Sleep(1);
         }
