@@ -1,4 +1,4 @@
-// In-process engine host, joined as 004_TestApp/src/Program.cs joins it (plain Form in place of FormMain).
+// In-process engine host, joined as TestApp/src/Program.cs joins it (plain Form in place of FormMain).
 //   using var host = EngineHost.Start();          // boot, load /TestMap.spacePpMap, then Attach()
 //   host.RunUntil(() => cond, maxFrames);          // frames through GorgonApplication.Run + PewPew.Run's Idle; true if cond held
 //   host.Map, host.PewPew, host.Provider, host.Loader, host.FileSystem, host.Renderer, host.Input, host.Frames

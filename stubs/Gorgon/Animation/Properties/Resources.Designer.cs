@@ -1,3 +1,4 @@
+// The graphics library's own string table for Gorgon.Animation, compiled into the stand-in.
 namespace Gorgon.Animation.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.

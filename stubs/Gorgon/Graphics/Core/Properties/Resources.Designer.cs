@@ -1,3 +1,4 @@
+// The graphics library's own string table for Gorgon.Graphics.Core, compiled into the stand-in; its .resx holds just the entries the stand-in reads.
 namespace Gorgon.Graphics.Core.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
