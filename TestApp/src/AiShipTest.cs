@@ -45,7 +45,7 @@ public class AiShipTest : CodeBehindComponent
     {
         // Acts only when defensive and holding a target; a defensive ship with no target falls
         // through both branches and never scans.
-        if ((!_isDefensive || _target is not null) && _isDefensive)
+        if (_isDefensive && _target is not null)
         {
             // The target is dropped once the random timeout elapses or its hull reaches zero, so a
             // defensive ship stops attacking after a while.

@@ -54,7 +54,7 @@ public class AiShipTest2 : CodeBehindComponent
 
             // The angle is only rewritten when it differs by more than 0.1, so small differences
             // are left alone.
-            if (((float)(_steering.CurrentAngle - _ship.Transform.LocalAngle)).Abs() > 0.1f)
+            if ((_steering.CurrentAngle - _ship.Transform.LocalAngle).Abs() > 0.1f)
             {
                 _ship.Transform.LocalAngle = _steering.CurrentAngle;
             }
@@ -76,7 +76,7 @@ public class AiShipTest2 : CodeBehindComponent
         _ship.Status.Position = new Vector2(_ship.Status.Position.X + distanceVector.X,
                                             _ship.Status.Position.Y + distanceVector.Y);
 
-        if (((float)(_steering.CurrentAngle - _ship.Transform.LocalAngle)).Abs() > 0.1f)
+        if ((_steering.CurrentAngle - _ship.Transform.LocalAngle).Abs() > 0.1f)
         {
             _ship.Transform.LocalAngle = _steering.CurrentAngle;
         }

@@ -100,8 +100,8 @@ namespace TestApp {
             for (int i = CurrentMap.Planets.Count - 1; i >= 0; i--) {
                 Planet item = CurrentMap.Planets[i];
 
-                var size2 = new Size2F(item.Radar.IconSize / Scale, item.Radar.IconSize / Scale);
-                var radius = new Size2F(size2.Width * 0.5f, size2.Height * 0.5f);
+                var iconSize = new Size2F(item.Radar.IconSize / Scale, item.Radar.IconSize / Scale);
+                var radius = new Size2F(iconSize.Width * 0.5f, iconSize.Height * 0.5f);
                 var pos = GetRadarPos(item.Transform, _camera, offset);
 
                 if (pos.X + radius.Width <= _stencil.Width - offset.X || pos.X - radius.Width > _stencil.Width) {
@@ -113,7 +113,7 @@ namespace TestApp {
                 }
 
                 // Multiplying the colour by its own alpha premultiplies it.
-                draw.DrawFilledEllipse(new RectangleF(pos.X - radius.Width, pos.Y - radius.Height, size2.Width, size2.Height), item.Radar.Color * item.Radar.Color.Alpha);
+                draw.DrawFilledEllipse(new RectangleF(pos.X - radius.Width, pos.Y - radius.Height, iconSize.Width, iconSize.Height), item.Radar.Color * item.Radar.Color.Alpha);
             }
 
             // The player's ship is skipped; it is drawn separately as the white dot.
@@ -217,15 +217,14 @@ namespace TestApp {
 
             for (int i = 0; i < CurrentMap!.Ships.Count; i++) {
                 Ship item = CurrentMap.Ships[i];
-                var aabbItem = (IAabbEntity)item;
                 ShipFaction faction = item.Status.Faction;
                 ShipFaction mainFaction = _mainShipEntity.Status.Faction;
                 // X and Y are scaled from camera view units to output pixels, but width and height
                 // are not scaled. The extra 6 units leave room above the ship for the bars.
-                Rectangle regionLow = new((int)(aabbItem.Aabb.Bounds.X * ((float)Engine.OutputRegion.Width / Engine.CurrentCamera!.ViewSize.Width)),
-                                          (int)((aabbItem.Aabb.Bounds.Y - 6) * ((float)Engine.OutputRegion.Height / Engine.CurrentCamera!.ViewSize.Height)),
-                                          (int)aabbItem.Aabb.Bounds.Width,
-                                          (int)aabbItem.Aabb.Bounds.Height + 6);
+                Rectangle regionLow = new((int)(item.Aabb.Bounds.X * ((float)Engine.OutputRegion.Width / Engine.CurrentCamera!.ViewSize.Width)),
+                                          (int)((item.Aabb.Bounds.Y - 6) * ((float)Engine.OutputRegion.Height / Engine.CurrentCamera!.ViewSize.Height)),
+                                          (int)item.Aabb.Bounds.Width,
+                                          (int)item.Aabb.Bounds.Height + 6);
 
                 // The player's own ship gets the HUD bars, not an overhead bar.
                 if (!(Engine.OutputRegion.Intersects(regionLow) && item != _mainShipEntity)) {
@@ -321,14 +320,14 @@ namespace TestApp {
 
             // This state always replaces the stencil with the reference value wherever pixels are
             // drawn.
-            var depthState = new GorgonDepthStencilStateBuilder().ResetTo(GorgonDepthStencilState.Default)
+            var drawStencil = new GorgonDepthStencilStateBuilder().ResetTo(GorgonDepthStencilState.Default)
                                                                  .StencilEnabled()
                                                                  .StencilOperation(StencilFace.Front, StencilOperation.Replace, StencilOperation.Keep, StencilOperation.Keep)
                                                                  .StencilComparison(StencilFace.Front, Comparison.Always)
                                                                  .Build();
             // This state passes where the reference (default 0) is less than the stored value.
             // Failing pixels set the stencil to zero.
-            var depthState2 = new GorgonDepthStencilStateBuilder().ResetTo(GorgonDepthStencilState.Default)
+            var readStencil = new GorgonDepthStencilStateBuilder().ResetTo(GorgonDepthStencilState.Default)
                                                                  .StencilEnabled()
                                                                  .StencilOperation(StencilFace.Front, StencilOperation.Keep, StencilOperation.Zero, StencilOperation.Keep)
                                                                  .StencilComparison(StencilFace.Front, Comparison.Less)
@@ -337,12 +336,12 @@ namespace TestApp {
             // The reference value 1 is what the read state compares against.
             _modStencilDraw = new Gorgon2DBatchStateBuilder().Clear()
                                                              .ResetTo(Gorgon2DBatchState.PremultipliedBlendAlphaOverwrite)
-                                                             .DepthStencilState(depthState)
+                                                             .DepthStencilState(drawStencil)
                                                              .StencilReferenceValue(1)
                                                              .Build();
 
             _modStencilRead = new Gorgon2DBatchStateBuilder().Clear()
-                                                             .DepthStencilState(depthState2)
+                                                             .DepthStencilState(readStencil)
                                                              .Build();
 
             _regionSize = new(Engine!.OutputRegion.Width, Engine.OutputRegion.Height);

@@ -104,9 +104,7 @@ internal static class Program
         // to load. All the other files should be in the same directory, so we need the top directory. In this case it's 
         // someDirectory\subDir\someMap.spMap in the virtual file system.        
         var provider = new MapProvider(_renderer, loader);
-        (Map map, IMapResources resources) = await provider.LoadAsync("/TestMap.spacePpMap");
-        
-        return (map, resources);
+        return await provider.LoadAsync("/TestMap.spacePpMap");
     }
 
     /// <summary>Handles the Load event of the MainWindow control.</summary>

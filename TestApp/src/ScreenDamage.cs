@@ -126,7 +126,7 @@ internal class ScreenDamage
                 int height = GorgonRandom.RandomInt32(10, 20);
                 // The band's height is subtracted so the band stays inside the view.
                 row = GorgonRandom.RandomInt32(0, viewSize.Height - height - 1);
-                _rowShifts.Add(new ValueTuple<Rectangle, GorgonColor>(
+                _rowShifts.Add((
                                        new Rectangle(shiftX, row, viewSize.Width, height),
                                        new GorgonColor(GorgonRandom.RandomSingle(0.0f, 1.0f),
                                                        GorgonRandom.RandomSingle(0.0f, 1.0f),
@@ -139,7 +139,7 @@ internal class ScreenDamage
                 int dstY = GorgonRandom.RandomInt32(0, viewSize.Height - 32);
                 int srcX = GorgonRandom.RandomInt32(0, viewSize.Width - 32);
                 int srcY = GorgonRandom.RandomInt32(0, viewSize.Height - 32);
-                _blocks.Add(new ValueTuple<Vector2, Vector2>(
+                _blocks.Add((
                                        new Vector2(dstX, dstY),
                                        new Vector2(srcX, srcY)));
             }
@@ -149,14 +149,14 @@ internal class ScreenDamage
             row = GorgonRandom.RandomInt32(0, viewSize.Height - 1);
             // The line runs rightward from startX and ends inside the view width.
             float endX = startX + GorgonRandom.RandomInt32(1, viewSize.Width - startX - 1);
-            _interferenceLines.Add(new ValueTuple<Vector2, float, float>(new Vector2(startX, row),
-                                                                     GorgonRandom.RandomSingle(0.1f, 1.0f),
-                                                                     endX));
+            _interferenceLines.Add((new Vector2(startX, row),
+                                    GorgonRandom.RandomSingle(0.1f, 1.0f),
+                                    endX));
 
             startX = GorgonRandom.RandomInt32(0, viewSize.Width - 1);
             row = GorgonRandom.RandomInt32(0, viewSize.Height - 1);
-            _interferenceDots.Add(new ValueTuple<Vector2, float>(new Vector2(startX, row),
-                                                             GorgonRandom.RandomSingle(0.0f, 1.0f)));
+            _interferenceDots.Add((new Vector2(startX, row),
+                                   GorgonRandom.RandomSingle(0.0f, 1.0f)));
         }
 
         // Restarts the hold timer for the new pattern.
@@ -244,10 +244,10 @@ internal class ScreenDamage
         _engine.ReturnRenderTarget(rtv);
     }
 
-    private readonly List<ValueTuple<Vector2, Vector2>> _blocks = [];
-    private readonly List<ValueTuple<Rectangle, GorgonColor>> _rowShifts = [];
-    private readonly List<ValueTuple<Vector2, float, float>> _interferenceLines = [];
-    private readonly List<ValueTuple<Vector2, float>> _interferenceDots = [];
+    private readonly List<(Vector2, Vector2)> _blocks = [];
+    private readonly List<(Rectangle, GorgonColor)> _rowShifts = [];
+    private readonly List<(Vector2, float, float)> _interferenceLines = [];
+    private readonly List<(Vector2, float)> _interferenceDots = [];
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ScreenDamage"/> class.

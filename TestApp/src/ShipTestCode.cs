@@ -33,8 +33,8 @@ public class ShipTestCode
     #region Methods.
     protected override void OnInitialize()
     {
-        _shipEngine = GetCode<EngineComponent>() ?? throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"Ship '{Entity.Name}' is missing its engine.");
-        _steering = GetCode<SteeringComponent>() ?? throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"Ship '{Entity.Name}' is missing its steering.");
+        _shipEngine = GetCode<EngineComponent>() ?? throw new GorgonException(GorgonResult.CannotCreate, $"Ship '{Entity.Name}' is missing its engine.");
+        _steering = GetCode<SteeringComponent>() ?? throw new GorgonException(GorgonResult.CannotCreate, $"Ship '{Entity.Name}' is missing its steering.");
         _damage = new ScreenDamage(Engine);
         GetCode<DamageComponent>();
     }
@@ -50,8 +50,7 @@ public class ShipTestCode
         // region shown through a 640-unit-wide view halves each pixel offset.
         Vector2 windowCoords = new((Input.MousePosition.X - Engine.OutputRegion.X) * (Engine.CurrentCamera.ViewSize.Width / (float)Engine.OutputRegion.Width),
                                     (Input.MousePosition.Y - Engine.OutputRegion.Y) * (Engine.CurrentCamera.ViewSize.Height / (float)Engine.OutputRegion.Height));
-        Vector2 tempCoords = Engine.ToWindow(new Vector2(windowCoords.X, windowCoords.Y));
-        windowCoords = Engine.CurrentCamera.Unproject(tempCoords.ToVector3(), 1).ToVector2();
+        windowCoords = Engine.CurrentCamera.Unproject(Engine.ToWindow(windowCoords).ToVector3(), 1).ToVector2();
         // The floating origin's accumulated distance is taken off so that spawned ships and the
         // debug readout use map coordinates rather than view coordinates.
         _mousePos = new Vector2(windowCoords.X - FloatingOrigin.Distance.X, windowCoords.Y - FloatingOrigin.Distance.Y);
