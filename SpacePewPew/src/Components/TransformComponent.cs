@@ -158,8 +158,7 @@ public class TransformComponent : Component
 				return LocalScale;
 			}
 
-			Vector2 scale = _parent.Scale;
-			return LocalScale * scale;
+			return LocalScale * _parent.Scale;
 		}
 	}
 
