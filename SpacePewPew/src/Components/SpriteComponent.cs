@@ -125,7 +125,7 @@ public class SpriteComponent : Component, IComponentId
 			result |= atlasID; // 23 bits
 			// Blend mode must fit in 3 bits; a larger enum value would spill into the texture
 			// bits.
-			result |= (((ulong)(int)BlendingMode)) << 32; // 3 bits
+			result |= ((ulong)BlendingMode) << 32; // 3 bits
 			if (RenderDepth)
 			{
 				result |= (((ulong)1) << 30);
