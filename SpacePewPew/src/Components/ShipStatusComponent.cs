@@ -51,7 +51,7 @@ public class ShipStatusComponent
     /// Property to return whether the ship is cloaked or not.
     /// </summary>
     public bool IsCloaked => _ship.ShipConfiguration.HasCloak
-                             && (_ship.ShipSprite.Tint.Alpha.EqualsEpsilon(0L) || !_ship.IsVisible);
+                             && (_ship.ShipSprite.Tint.Alpha.EqualsEpsilon(0) || !_ship.IsVisible);
     #endregion
 
     #region Constructor/Finalizer.
