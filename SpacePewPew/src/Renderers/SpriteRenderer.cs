@@ -45,16 +45,16 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
         _graphics.SetRenderTarget(gBuffer!.DiffuseTarget, depthStencil);
 
         // Track the last rendered object so we can detect when the effect should end its pass and light.
-        SpriteComponent? lastObj = null;
+        SpriteComponent? lastSprite = null;
         IPewPewBatchEffect? shader = null;
 
         for (int i = 0; i < depthSprites.Count; ++i)
         {
             // Cycle through each object.
-            SpriteComponent obj = depthSprites[i];
+            SpriteComponent sprite = depthSprites[i];
 
             // We have changed to a new shader, or (in the case of pixel shaders) we changed the buffer data.
-            if ((lastObj is null) || (shader != obj.Shader) || (!obj.ShaderSettingsEquals(lastObj)))
+            if ((lastSprite is null) || (shader != sprite.Shader) || (!sprite.ShaderSettingsEquals(lastSprite)))
             {
                 // The open shader and renderer batch are closed before the next Begin.
                 shader?.End();
@@ -64,7 +64,7 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
                     _renderer.End();
                 }
 
-                shader = obj.Shader as IPewPewBatchEffect;
+                shader = sprite.Shader as IPewPewBatchEffect;
 
                 if (shader is null)
                 {
@@ -75,17 +75,17 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
                 {
                     // The depth pass has no scene texture or target, so the shader is updated with
                     // nulls.
-                    obj.UpdateShader(null, null);
+                    sprite.UpdateShader(null, null);
                     shader.Begin(gBuffer, _depthOnly);
                 }
 
-                lastObj = obj;
+                lastSprite = sprite;
             }
 
             // White keeps the tint from affecting the pass. Render sets Sprite.Color again from
             // Tint before every draw.
-            obj.Sprite.Color = GorgonColor.White;
-            _renderer.DrawSprite(obj.Sprite);
+            sprite.Sprite.Color = GorgonColor.White;
+            _renderer.DrawSprite(sprite.Sprite);
         }
 
         shader?.End();
@@ -117,22 +117,22 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
         _graphics.SetRenderTarget(queue.Target, cameraData.DepthBuffer);
 
         // Track the last rendered object so we can detect when the effect should end its pass and light.
-        SpriteComponent? lastObj = null;
+        SpriteComponent? lastSprite = null;
         IPewPewBatchEffect? shader = null;
 
         for (int i = 0; i < sprites.Count; ++i)
         {
             // Cycle through each object.
-            SpriteComponent obj = sprites[i];
+            SpriteComponent sprite = sprites[i];
 
-            BlendModes blendMode = obj.BlendingMode;
+            BlendModes blendMode = sprite.BlendingMode;
 
             // The false argument means depth read only: sprites test against depth but never write
             // it.
             Gorgon2DBatchState blendState = blendMode.Get2DBatchState(false);
 
             // We have changed to a new shader, or (in the case of pixel shaders) we changed the buffer data.
-            if ((lastObj is null) || (shader != obj.Shader) || (blendMode != lastObj.BlendingMode) || (!obj.ShaderSettingsEquals(lastObj)))
+            if ((lastSprite is null) || (shader != sprite.Shader) || (blendMode != lastSprite.BlendingMode) || (!sprite.ShaderSettingsEquals(lastSprite)))
             {
                 shader?.End();
 
@@ -148,7 +148,7 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
                     _renderer.End();
                 }
 
-                shader = obj.Shader as IPewPewBatchEffect;
+                shader = sprite.Shader as IPewPewBatchEffect;
 
                 if (shader is null)
                 {
@@ -157,36 +157,36 @@ internal class SpriteRenderer(Gorgon2D renderer, Gorgon2DLightingEffect lighting
                 }
                 else
                 {
-                    obj.UpdateShader(renderTexture, queue.Target);
+                    sprite.UpdateShader(renderTexture, queue.Target);
                     shader.Begin(cameraData.GBuffer, blendState);
                 }
 
-                lastObj = obj;
+                lastSprite = sprite;
             }
 
             // Set the blending mode to premultiplied alpha for additive, or alpha.
-            if (obj.BlendingMode == BlendModes.AlphaBlend)
+            if (sprite.BlendingMode == BlendModes.AlphaBlend)
             {
                 // Premultiplies colour by alpha to match the premultiplied state for AlphaBlend.
                 // For example, a tint of (1, 0.5, 0, 0.5) becomes (0.5, 0.25, 0, 0.5).
-                obj.Sprite.Color = new GorgonColor(obj.Tint.Red * obj.Tint.Alpha,
-                                                   obj.Tint.Green * obj.Tint.Alpha,
-                                                   obj.Tint.Blue * obj.Tint.Alpha,
-                                                   obj.Tint.Alpha
-                                                   );
+                sprite.Sprite.Color = new GorgonColor(sprite.Tint.Red * sprite.Tint.Alpha,
+                                                      sprite.Tint.Green * sprite.Tint.Alpha,
+                                                      sprite.Tint.Blue * sprite.Tint.Alpha,
+                                                      sprite.Tint.Alpha
+                                                      );
             }
             else
             {
-                obj.Sprite.Color = obj.Tint;
+                sprite.Sprite.Color = sprite.Tint;
             }
 
-            _renderer.DrawSprite(obj.Sprite);
+            _renderer.DrawSprite(sprite.Sprite);
 
             // Entity code hooks run inside the open batch, right after this sprite, and use the
             // same renderer.
-            for (int c = 0; c < obj.Entity.Code.Count; ++c)
+            for (int c = 0; c < sprite.Entity.Code.Count; ++c)
             {
-                obj.Entity.Code[c].SpriteRender(cameraData.Camera, queue.Queue.Name, queue.Target, cameraData.DepthBuffer, _renderer);
+                sprite.Entity.Code[c].SpriteRender(cameraData.Camera, queue.Queue.Name, queue.Target, cameraData.DepthBuffer, _renderer);
             }
         }
 
