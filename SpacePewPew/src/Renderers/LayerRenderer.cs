@@ -85,7 +85,7 @@ class LayerRenderer
         _sprite.Position = Vector2.Zero;
         _graphics.SetRenderTarget(target, depthStencil);
 
-        var batchState = BlendModes.ModulatedAlphaBlend;
+        var batchBlendMode = BlendModes.ModulatedAlphaBlend;
         var size = new SharpDX.Size2F(target.Width, target.Height);
 
         for (int i = 0; i < layers.Count; ++i)
@@ -169,13 +169,13 @@ class LayerRenderer
             // Changing blend mode requires a new batch, and a clear colour fill or a depth switch
             // ended the batch; either way it restarts with this layer's blend and depth state.
             // Depth-writing layers get the batch state overload that passes false.
-            if ((batchState != component.BlendingMode) || (!_renderer.IsRendering))
+            if ((batchBlendMode != component.BlendingMode) || (!_renderer.IsRendering))
             {
                 _renderer.End();
 
                 _renderer.Begin((component.WriteDepth is null) ? (BlendModesExtensions.Get2DBatchState(component.BlendingMode))
                     : BlendModesExtensions.Get2DBatchState(component.BlendingMode, false));
-                batchState = component.BlendingMode;
+                batchBlendMode = component.BlendingMode;
             }
 
             _renderer.DrawSprite(_sprite);
