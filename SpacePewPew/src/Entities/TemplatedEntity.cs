@@ -4,7 +4,6 @@ using SpacePewPew.Components.Code;
 using SpacePewPew.Mapping;
 using SpacePewPew.Mapping.Data;
 using SpacePewPew.Mapping.Resources;
-using CodeBehind = SpacePewPew.Mapping.Data.CodeBehindData;
 
 namespace SpacePewPew.Entities;
 
@@ -64,12 +63,11 @@ public abstract class TemplatedEntity<T>
         
         for (int i = 0; i < newData.Code.Length; ++i)
         {
-            var rawData = new CodeBehind(newData.Code[i]);
+            var script = new CodeBehindData(newData.Code[i]);
             // The registry keeps the raw template entries, one for each compiled component and in
             // the same order.
             RwCodeRegistry.Add(newData.Code[i]);
-            CodeBehindComponent comp = CodeBehindCompiler.Compile(this, rawData);
-            RwCode.Add(comp);
+            RwCode.Add(CodeBehindCompiler.Compile(this, script));
         }
     }
 
