@@ -331,8 +331,7 @@ public abstract class Entity
             // Each registry entry is copied before compiling so the clone's script data is
             // separate from the entry it came from.
             var script = new CodeBehindData(entity.CodeRegistry[i]);
-            CodeBehindComponent? code = CodeBehindCompiler.Compile(entity, script);
-            entity.RwCode.Add(code);
+            entity.RwCode.Add(CodeBehindCompiler.Compile(entity, script));
         }
         
         return entity;

@@ -174,13 +174,11 @@ public class Light
         // The position is one unit back along the direction, so a direction of (0, 0, 5) gives (0,
         // 0, -1). A zero direction gives NaN components.
         Vector3 direction = Vector3.Normalize(Direction);
-        var position = new Vector3(
+        Transform.LocalPosition = new Vector3(
             -direction.X,
             -direction.Y,
             -direction.Z
         );
-
-        Transform.LocalPosition = position;
     }
 
     /// <summary>

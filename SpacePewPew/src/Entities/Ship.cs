@@ -266,39 +266,34 @@ public class Ship
         for (int i = 0; i < animations.Count; ++i)
         {
             SpriteAnimationData anim = animations[i];
-            SpriteAnimationComponent component;
 
             switch (anim.SpriteComponent)
             {
                 case "ShipSprite":
                     // Only the hull uses the lit animation component, because it is the only
                     // LitSpriteComponent.
-                    component = new LitSpriteAnimationComponent(ShipSprite, anim, _resources);
-                    _animComponents.Add(component);
+                    _animComponents.Add(new LitSpriteAnimationComponent(ShipSprite, anim, _resources));
                     break;
                 case "EngineSprite":
                     if (EngineSprite is null)
                     {
                         continue;
                     }
-                    component = new SpriteAnimationComponent(EngineSprite, anim, _resources);
-                    _animComponents.Add(component);
+                    _animComponents.Add(new SpriteAnimationComponent(EngineSprite, anim, _resources));
                     break;
                 case "LightsSprite":
                     if (LightsSprite is null)
                     {
                         continue;
                     }
-                    component = new SpriteAnimationComponent(LightsSprite, anim, _resources);
-                    _animComponents.Add(component);
+                    _animComponents.Add(new SpriteAnimationComponent(LightsSprite, anim, _resources));
                     break;
                 case "DisplaceSprite":
                     if (DisplaceSprite is null)
                     {
                         continue;
                     }
-                    component = new SpriteAnimationComponent(DisplaceSprite, anim, _resources);
-                    _animComponents.Add(component);
+                    _animComponents.Add(new SpriteAnimationComponent(DisplaceSprite, anim, _resources));
                     break;
             }
         }

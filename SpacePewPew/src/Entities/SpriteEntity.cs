@@ -79,8 +79,7 @@ public class SpriteEntity
             switch (anim.SpriteComponent)
             {
                 case "Sprite":
-                    var component = new SpriteAnimationComponent(Sprite, anim, _resources);
-                    _animations.Add(component);
+                    _animations.Add(new SpriteAnimationComponent(Sprite, anim, _resources));
                     break;
                 default:
                     OnUpdateSpriteAnimations(_animations, anim);
