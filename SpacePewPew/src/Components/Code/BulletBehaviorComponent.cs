@@ -15,7 +15,7 @@ public class BulletBehaviorComponent
 	: CodeBehindComponent
 {
 	private readonly SpriteEntity _entity;
-	private Vector2 _heading;
+	private Vector2 _relativePosition;
 	private Vector2 _position;
 	private GorgonColor _startColor;
 	private float _angleRads;
@@ -44,7 +44,7 @@ public class BulletBehaviorComponent
 	protected override void OnCollision(Entity collider, Entity collidee, Vector2 mtv)
 	{
 		// Damage applies only when this bullet hits a ship other than the one that fired it.
-		if ((Ship is null) || (collider != Entity) || (collidee is not Ship collideringShip) || (collideringShip == Ship))
+		if ((Ship is null) || (collider != Entity) || (collidee is not Ship hitShip) || (hitShip == Ship))
 		{
 			return;
 		}
@@ -106,11 +106,11 @@ public class BulletBehaviorComponent
 		// Calculate bullet speed.
 		sin = angle.FastSin();
 		cos = angle.FastCos();
-		_heading.X += sin * ((bulletSpeed * 0.01f) * timeStep);
-		_heading.Y += -cos * ((bulletSpeed * 0.01f) * timeStep);
-		// The heading is kept apart from the floating origin so that moving the origin does not
-		// throw the bullet off its path.
-		_position = new Vector2(_heading.X + FloatingOrigin.Distance.X + actualOffset.X, _heading.Y + FloatingOrigin.Distance.Y + actualOffset.Y);
+		_relativePosition.X += sin * ((bulletSpeed * 0.01f) * timeStep);
+		_relativePosition.Y += -cos * ((bulletSpeed * 0.01f) * timeStep);
+		// The relative position is kept apart from the floating origin so that moving the origin
+		// does not throw the bullet off its path.
+		_position = new Vector2(_relativePosition.X + FloatingOrigin.Distance.X + actualOffset.X, _relativePosition.Y + FloatingOrigin.Distance.Y + actualOffset.Y);
 	}
 
 	/// <summary>Function called when rendering a variable frame.</summary>
@@ -210,7 +210,7 @@ public class BulletBehaviorComponent
 		_angleRads = Ship.Transform.Angle.ToRadians();
 		_gunAngleRads = _gunAngleDeg.ToRadians();
 		_position = _entity.Transform.Position.ToVector2();
-		_heading = new Vector2(_entity.Transform.Position.X - FloatingOrigin.Distance.X, _entity.Transform.Position.Y - FloatingOrigin.Distance.Y);
+		_relativePosition = new Vector2(_entity.Transform.Position.X - FloatingOrigin.Distance.X, _entity.Transform.Position.Y - FloatingOrigin.Distance.Y);
 		_engine = GetCode<EngineComponent>(whoShot);
 		_startTime = GorgonTiming.SecondsSinceStart;
 	}
