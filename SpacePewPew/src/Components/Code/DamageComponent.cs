@@ -33,7 +33,7 @@ public class DamageComponent
     private bool _shieldAnimating = true;
     private readonly Ship _ship;
     // The last time a repair step was applied.
-    private float _startRepair;
+    private float _lastRepairTime;
     private float _shieldAlpha;
     private GorgonColor _shieldColor;
     #endregion
@@ -91,7 +91,7 @@ public class DamageComponent
         }
 
         // Wait a second between repair steps.
-        if (GorgonTiming.SecondsSinceStart - _startRepair < 1)
+        if (GorgonTiming.SecondsSinceStart - _lastRepairTime < 1)
         {
             return;
         }
@@ -124,7 +124,7 @@ public class DamageComponent
                                                 _ship.Shields.RechargeRateSpec);
         }
 
-        _startRepair = GorgonTiming.SecondsSinceStart;
+        _lastRepairTime = GorgonTiming.SecondsSinceStart;
     }
 
     /// <summary>
@@ -134,12 +134,12 @@ public class DamageComponent
     {
         // With MaxHull 100 the bands are: hull between 25 and 35 gives mild random loss, and hull
         // at or below 25 gives severe loss.
-        float midpoint = _ship.ShipConfiguration.MaxHull * 0.35f;
-        float thirdpoint = _ship.ShipConfiguration.MaxHull * 0.25f;
+        float damagedHull = _ship.ShipConfiguration.MaxHull * 0.35f;
+        float criticalHull = _ship.ShipConfiguration.MaxHull * 0.25f;
 
         // We're below 35% health, randomly reduce performance.
 
-        if ((_ship.Status.HullStrength < midpoint) && (_ship.Status.HullStrength > thirdpoint))
+        if ((_ship.Status.HullStrength < damagedHull) && (_ship.Status.HullStrength > criticalHull))
         {
             for (int i = 0; i < _ship.ShipConfiguration.Guns.Count; ++i)
             {
@@ -163,7 +163,7 @@ public class DamageComponent
                                                     _ship.Shields.RechargeRate).Max(0.01f);
             }
         }
-        else if (_ship.Status.HullStrength <= thirdpoint)
+        else if (_ship.Status.HullStrength <= criticalHull)
         {
             for (int i = 0; i < _ship.ShipConfiguration.Guns.Count; ++i)
             {
