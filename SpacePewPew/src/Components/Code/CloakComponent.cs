@@ -50,10 +50,10 @@ public class CloakComponent
 			_cloakAngle -= 360;
 		}
 
-		float a = _shipEntity.Transform.Angle.ToRadians();
+		float shipAngle = _shipEntity.Transform.Angle.ToRadians();
 		// The ship angle is mapped into 0..1 on each axis for the aberration scale.
-		float x = (a.FastCos() + 1) * 0.5f;
-		float y = (a.FastSin() + 1) * 0.5f;
+		float x = (shipAngle.FastCos() + 1) * 0.5f;
+		float y = (shipAngle.FastSin() + 1) * 0.5f;
 		_cloakChroma = new Vector2(x, y);
 	}
 
