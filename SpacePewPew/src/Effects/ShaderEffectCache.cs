@@ -243,18 +243,18 @@ internal class ShaderEffectCache
         {
             // Type.GetType resolves a name without an assembly only against the calling assembly
             // and the core library. Other types need an assembly-qualified name.
-            Type? shadeType = Type.GetType(shaderData.EffectType, false);
-            if (shadeType is null)
+            Type? effectType = Type.GetType(shaderData.EffectType, false);
+            if (effectType is null)
             {
                 throw new GorgonException(GorgonResult.CannotCreate, $"The effect shader '{shaderData.Name}' contains a reference to '{shaderData.EffectType}', but that type does not exist.");
             }
 
             // A new shared shader starts at zero users. It is only stored in the pool at the end,
             // after the effect has been built.
-            if (!_effectPool.TryGetValue(shadeType, out (Gorgon2DEffect effect, int instances) existing))
+            if (!_effectPool.TryGetValue(effectType, out (Gorgon2DEffect effect, int instances) existing))
             {
                 // Shared shaders need a constructor that takes only the Gorgon2D renderer.
-                existing = ((Gorgon2DEffect)shadeType.Assembly.CreateInstance(shadeType.FullName!, false, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, [_renderer], null, null)!, 0);
+                existing = ((Gorgon2DEffect)effectType.Assembly.CreateInstance(effectType.FullName!, false, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, null, [_renderer], null, null)!, 0);
             }
 
             if (existing.effect is null)
@@ -274,7 +274,7 @@ internal class ShaderEffectCache
             effect.InitializeProperties();
 
             // The count is only increased after CreateEffect and InitializeProperties succeed.
-            _effectPool[shadeType] = (existing.effect, existing.instances + 1);
+            _effectPool[effectType] = (existing.effect, existing.instances + 1);
         }
         else
         {
