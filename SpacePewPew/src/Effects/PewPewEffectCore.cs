@@ -191,7 +191,7 @@ public abstract class PewPewEffectCore
                 GorgonTexture2D? texture = TextureCache.FirstOrDefault(item => string.Equals(item.Name, textureName, StringComparison.OrdinalIgnoreCase));
                 if (texture is not null)
                 {
-                    _textures[key] = texture?.GetShaderResourceView();
+                    _textures[key] = texture.GetShaderResourceView();
                 }
             }
 
