@@ -26,7 +26,7 @@ public class Map
     /// <summary>
     /// The name of the render queue that contains draw call items from depth testing.
     /// </summary>
-    public const string DepthQeueueName = "__DEPTH_QUEUE";
+    public const string DepthQueueName = "__DEPTH_QUEUE";
 
     /// <summary>
     /// Property to return the data structure for this map.
@@ -177,7 +177,7 @@ public class Map
         // data, so stored settings under its reserved name have no effect.
         DepthQueue = new RenderQueue(new RenderQueueData
         {
-            Name = DepthQeueueName,
+            Name = DepthQueueName,
             BlendingMode = BlendModes.NoBlending,
             Enabled = true
         });
@@ -190,7 +190,7 @@ public class Map
             // The reserved GUI and depth queues are left out of RenderQueues because they are held
             // in their own properties; listing them again would make them appear twice.
             if ((string.Equals(queueData.Name, GuiQueueName, StringComparison.OrdinalIgnoreCase))
-                || (string.Equals(queueData.Name, DepthQeueueName, StringComparison.OrdinalIgnoreCase)))
+                || (string.Equals(queueData.Name, DepthQueueName, StringComparison.OrdinalIgnoreCase)))
             {
                 continue;
             }
