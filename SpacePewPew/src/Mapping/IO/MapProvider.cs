@@ -389,7 +389,7 @@ public class MapProvider
 
         GorgonApplication.Log.Print("Loading lights...", LoggingLevel.Verbose);
 
-        Dictionary<string, Light> layers = new(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, Light> lights = new(StringComparer.OrdinalIgnoreCase);
 
         foreach (LightData schema in lightSchemas)
         {
@@ -400,18 +400,18 @@ public class MapProvider
                 continue;
             }
 
-            if (layers.ContainsKey(schema.Name))
+            if (lights.ContainsKey(schema.Name))
             {
                 GorgonApplication.Log.Print($"ERROR: Another light with the name '{schema.Name}' already exists for this map. Skipping...",
                                             LoggingLevel.Simple);
                 continue;
             }
-            layers[schema.Name] = new Light(schema);
+            lights[schema.Name] = new Light(schema);
         }
 
         // The result is taken from the dictionary's Values. Its order is not guaranteed to match
         // the order in the map file.
-        return layers.Values.ToArray();
+        return lights.Values.ToArray();
     }
     #endregion
 
@@ -695,7 +695,7 @@ public class MapProvider
             await LoadAnimationResourcesAsync(dependencies, resources.AnimationCache, loader);
 
             IReadOnlyList<Camera> cameras = GetCameras(data.Cameras, map.RenderQueues);
-            IReadOnlyList<Light> lightData = GetLights(data.Lights);
+            IReadOnlyList<Light> lights = GetLights(data.Lights);
             IReadOnlyList<MapLayer> layers = GetLayers(data.Layers, map.RenderQueues, resources);
                     
             // The five entity groups are started together and run in parallel on the thread pool.
@@ -724,7 +724,7 @@ public class MapProvider
             IEnumerable<Star> starList = stars.Result.Select(item => item.Entity);
             IEnumerable<SpriteEntity> spriteList = sprites.Result.Select(item => item.Entity);
             IEnumerable<Ship> shipList = ships.Result.Select(item => item.Entity);
-            IEnumerable<GuiItem> guiItemsReal = guiItems.Result.Select(item => item.Entity);
+            IEnumerable<GuiItem> guiItemList = guiItems.Result.Select(item => item.Entity);
 
             // Update dependencies.
             foreach (string resource in planets.Result.Select(item => item.Template)
@@ -738,30 +738,29 @@ public class MapProvider
             }
 
             map.Cameras.AddRange(cameras);
-            map.Lights.AddRange(lightData);
+            map.Lights.AddRange(lights);
             map.Layers.AddRange(layers);
             map.Planets.AddRange(planetList);
             map.Stars.AddRange(starList);
             map.Ships.AddRange(shipList);
             map.Sprites.AddRange(spriteList);
-            map.GuiItems.AddRange(guiItemsReal);
+            map.GuiItems.AddRange(guiItemList);
 
             // This is a deferred query. Both the compile step and the code module collection below
             // enumerate it again, and the per-type Select projections are also lazy. This works
             // because the task results do not change after WhenAll has completed.
             var allEntities = cameras.Cast<Entity>()
-                                     .Concat(lightData)
+                                     .Concat(lights)
                                      .Concat(layers)
                                      .Concat(planetList)
                                      .Concat(starList)
                                      .Concat(shipList)
                                      .Concat(spriteList)
-                                     .Concat(guiItemsReal);
+                                     .Concat(guiItemList);
 
             if (!string.IsNullOrWhiteSpace(data.MainCamera))
             {
-                Camera main = cameras.FirstOrDefault(item => string.Equals(item.Name, data.MainCamera, StringComparison.OrdinalIgnoreCase));
-                map.MainCamera = main;
+                map.MainCamera = cameras.FirstOrDefault(item => string.Equals(item.Name, data.MainCamera, StringComparison.OrdinalIgnoreCase));
             }
             else if (cameras.Count > 0)
             {
