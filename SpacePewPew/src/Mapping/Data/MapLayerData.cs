@@ -1,4 +1,6 @@
 using Newtonsoft.Json;
+using SpacePewPew.Entities;
+using SpacePewPew.Renderers;
 
 namespace SpacePewPew.Mapping.Data;
 
@@ -29,7 +31,7 @@ public class MapLayerData :
         // arrays.
         get;
         set;
-    } = new string[256];
+    } = new string[RenderQueue.MaxRenderQueues];
 
 	/// <summary>
 	/// Property to return the list of sub layers for the user data layer.
@@ -39,7 +41,7 @@ public class MapLayerData :
 	{
 		get;
 		set;
-	} = new MapSubLayerData[16];
+	} = new MapSubLayerData[MapLayer.MaxSubLayerCount];
 
 	/// <summary>
 	/// Initializes a new instance of the <see cref="MapLayerData"/> class.
