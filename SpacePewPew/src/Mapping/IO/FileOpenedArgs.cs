@@ -3,7 +3,7 @@ using System;
 namespace SpacePewPew.Mapping.IO;
 
 /// <summary>
-/// An argument for the event fired when a file is opened in the <see cref="MapFactory"/>.
+/// An argument for the event fired when a file is opened in the <see cref="MapProvider"/>.
 /// </summary>
 public class FileOpenedArgs
     : EventArgs
