@@ -451,8 +451,7 @@ public sealed partial class PewPew
         // The total texture memory is summed on every frame for the overlay.
         foreach (GorgonTexture2D tex in _graphics.LocateResourcesByType<GorgonTexture2D>())
         {
-            long size = tex.SizeInBytes;
-            texSize += size;
+            texSize += tex.SizeInBytes;
         }
         // The stats overlay is drawn on every frame, not only when DrawDebug is set.
         _renderer.DrawString($"""
