@@ -482,7 +482,7 @@ public sealed partial class PewPew
     /// </summary>
     /// <param name="queue">The render queue that houses the objects to render.</param>
     /// <param name="composite">The composite target for the camera.</param>
-    /// <param name="camQueue">The camera render target.</param>
+    /// <param name="camTarget">The camera render target.</param>
     /// <remarks>
     /// <para>
     /// Late queue rendering is different than the normal rendering process. In this process, we intend to take the current composite target 
@@ -496,7 +496,7 @@ public sealed partial class PewPew
     /// composite target. This is effectively an intermediate post process.
     /// </para>
     /// </remarks>
-    private void LateRenderQueue(RenderQueueTarget queue, GorgonTexture2DView composite, CameraTarget camQueue)
+    private void LateRenderQueue(RenderQueueTarget queue, GorgonTexture2DView composite, CameraTarget camTarget)
     {
         queue.Begin();
         // The target is recorded so CompositeQueues ends it with the other queue targets.
@@ -520,7 +520,7 @@ public sealed partial class PewPew
         
         // The camera composite is passed as the input texture, so late queues draw on top of this
         // frame's result so far.
-        _spriteRenderer!.Render(queue.Queue.SpriteRenderables, camQueue, composite, queue);
+        _spriteRenderer!.Render(queue.Queue.SpriteRenderables, camTarget, composite, queue);
         queue.Queue.RenderCount += queue.Queue.SpriteRenderables.Count;
     }
 
@@ -692,9 +692,9 @@ public sealed partial class PewPew
     /// Function to render the sprites for a render queue.
     /// </summary>
     /// <param name="queue">The render queue target to render into.</param>
-    /// <param name="camQueue">Current camera render target.</param>
+    /// <param name="camTarget">Current camera render target.</param>
     /// <param name="sprites">The sprites to render.</param>
-    private void RenderSprites(RenderQueueTarget queue, CameraTarget camQueue, IReadOnlyList<SpriteComponent> sprites)
+    private void RenderSprites(RenderQueueTarget queue, CameraTarget camTarget, IReadOnlyList<SpriteComponent> sprites)
     {
         // Don't render anything if there's no data.
         if ((queue.Queue.SpriteRenderables.Count == 0) || (queue.Target is null) || (sprites.Count == 0))
@@ -704,8 +704,8 @@ public sealed partial class PewPew
 
         // The G-buffer is cleared before every sprite pass, so lighting data never carries over
         // between queues.
-        camQueue.GBuffer.ClearGBuffer();
-        _spriteRenderer!.Render(sprites, camQueue, camQueue.Texture, queue);
+        camTarget.GBuffer.ClearGBuffer();
+        _spriteRenderer!.Render(sprites, camTarget, camTarget.Texture, queue);
         queue.Queue.RenderCount += sprites.Count;
     }
 
