@@ -276,10 +276,10 @@ internal class SpriteCache
                 // user.
                 if (oldEntry.Sprite is null)
                 {
-                    var newSprite = new CacheEntry(currentName, sprite);
-                    newSprite.AddUser();
-                    GorgonApplication.Log.Print($"Sprite '{name}' now in the cache with {newSprite.UserCount} users.", LoggingLevel.Verbose);
-                    return newSprite;
+                    var newEntry = new CacheEntry(currentName, sprite);
+                    newEntry.AddUser();
+                    GorgonApplication.Log.Print($"Sprite '{name}' now in the cache with {newEntry.UserCount} users.", LoggingLevel.Verbose);
+                    return newEntry;
                 }
 
                 GorgonApplication.Log.Print($"Sprite '{name}' already in cache, will update current cache entry.", LoggingLevel.Verbose);
