@@ -89,7 +89,7 @@ public class StandardShipBehaviors
     /// Function to calculate how much distance we need to stop.
     /// </summary>
     /// <returns>The distance required to stop the ship.</returns>
-    private float ToBrakingSpeed()
+    private float ToBrakingDistance()
     {
         // Inverse of ToSpeed: d = v²/(2a), scaled back by 0.01. Speed is floored at 1 so a stopped
         // ship still reports a nonzero distance. For example, speed 10 and MaxAccel 2 give
@@ -136,9 +136,9 @@ public class StandardShipBehaviors
     /// <param name="target">The target to face.</param>
     /// <param name="tolerance">The tolerance in the angle in which we can consider the ship to be facing the target.</param>
     /// <param name="currentSpeed">The speed to maintain while facing the target.</param>
-    /// <param name="matchImmediatley">[Optional] <b>true</b> to match the specified speed immediately, or <b>false</b> to wait a short while before the change occurs.</param>
+    /// <param name="matchImmediately">[Optional] <b>true</b> to match the specified speed immediately, or <b>false</b> to wait a short while before the change occurs.</param>
     /// <returns><b>true</b> if the ship is finished, <b>false</b> if still facing.</returns>
-    public bool FaceTarget(Vector2 target, float tolerance, float currentSpeed, bool matchImmediatley)
+    public bool FaceTarget(Vector2 target, float tolerance, float currentSpeed, bool matchImmediately)
     {
         // Calculate where we need to go and where we are going.
         Vector2 directionToGo = Vector2.Subtract(target, Ship.Status.Position);
@@ -149,7 +149,7 @@ public class StandardShipBehaviors
         // The speed change is applied immediately when requested or already matched; otherwise it
         // waits MaxAccelSpec/2 seconds, clamped to [1, 10]. For example, MaxAccelSpec 6 gives a
         // 3-second wait.
-        if ((matchImmediatley) || (_faceTargetSpeed.EqualsEpsilon(currentSpeed))
+        if ((matchImmediately) || (_faceTargetSpeed.EqualsEpsilon(currentSpeed))
             || (WaitForSecondsTimer(((Ship.ShipConfiguration.MaxAccelSpec * 0.5f).Max(1)).Min(10), ref _faceTargetMatchTime)))
         {
             _engine.TargetSpeed = currentSpeed;
@@ -294,12 +294,12 @@ public class StandardShipBehaviors
                 // If we're close, then just go "easy" with our braking.
                 if (distance < 1.25f)
                 {
-                    // Despite its name, this value is a stopping distance from ToBrakingSpeed and
-                    // is used both as a distance and as a speed below.
-                    float breakingSpeed = ToBrakingSpeed();
+                    // This value is a stopping distance from ToBrakingDistance and is used both as
+                    // a distance and as a speed below.
+                    float brakingDistance = ToBrakingDistance();
 
                     // If we're inside of our braking range, then go real slow.
-                    if (distance < breakingSpeed)
+                    if (distance < brakingDistance)
                     {
                         _engine.TargetSpeed = 1;
                     }
@@ -307,7 +307,7 @@ public class StandardShipBehaviors
                     {
                         // Outside the stopping distance, the value is reused as a speed, clamped
                         // to at least 5 and at most MaxVelocitySpec.
-                        _engine.TargetSpeed = breakingSpeed.Max(5).Min(Ship.ShipConfiguration.MaxVelocitySpec);
+                        _engine.TargetSpeed = brakingDistance.Max(5).Min(Ship.ShipConfiguration.MaxVelocitySpec);
                     }
                 }
 
@@ -540,10 +540,10 @@ public class StandardShipBehaviors
         if (_evadeStartTime == -1)
         {
             // Get the vector from our ship to the target.
-            Vector2 vectorToPlayer = Vector2.Subtract(evadeTarget.Status.Position, Ship.Status.Position);
+            Vector2 vectorToTarget = Vector2.Subtract(evadeTarget.Status.Position, Ship.Status.Position);
 
             // Get a perpendicular direction.
-            Vector2 evadeDirection = new(-vectorToPlayer.Y, vectorToPlayer.X);
+            Vector2 evadeDirection = new(-vectorToTarget.Y, vectorToTarget.X);
                 
             // Calculate the angle.
             float evadeAngle = GorgonMathExtensions.ATan(evadeDirection.Y, evadeDirection.X).ToDegrees() + (GorgonRandom.RandomInt32(0, 100) > 50 ? 90 : -90);
