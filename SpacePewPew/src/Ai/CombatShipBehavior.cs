@@ -18,8 +18,8 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
     private readonly StandardShipBehaviors _standard = standardBehaviors;
     // The starting position for the fleeing behavior.
     private Vector2? _fleeStart;
-    // Ship that is evading.
-    private Ship? _evading;
+    // Ship that is being evaded.
+    private Ship? _evadeTarget;
     // Time to remain evading.
     private float _evadeTime;
     // True if evading because the ship got hit.
@@ -217,7 +217,7 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
         // Evading from a hit allows shooting, otherwise the ship evades without shooting.
         AiState = evadeFromHit ? AiState.Evading : AiState.EvadingNoShooting;
         _evadeTime = evadeTime;
-        _evading = evadeTarget;
+        _evadeTarget = evadeTarget;
         _isEvadingHits = evadeFromHit;
     }
 
@@ -237,30 +237,30 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
         }
 
         // Evasions from hits will either end when evasion time has expired, or if the shields are over 45% capacity.
-        if (_isEvadingHits && (_evading is not null) && (_standard.Ship.Shields is not null) && (_standard.Ship.Shields.CurrentShieldStrength > _standard.Ship.Shields.MaxShieldStrengthSpec * 0.45f))
+        if (_isEvadingHits && (_evadeTarget is not null) && (_standard.Ship.Shields is not null) && (_standard.Ship.Shields.CurrentShieldStrength > _standard.Ship.Shields.MaxShieldStrengthSpec * 0.45f))
         {
             AiState = _prevAiState;
             _prevAiState = AiState.Nothing;
 
-            if ((_evading.Status.Faction != _standard.Ship.Status.Faction) && (_evading.Status.Faction != ShipFaction.Neutral) && (_standard.Ship.ShipConfiguration.Guns.Count > 0))
+            if ((_evadeTarget.Status.Faction != _standard.Ship.Status.Faction) && (_evadeTarget.Status.Faction != ShipFaction.Neutral) && (_standard.Ship.ShipConfiguration.Guns.Count > 0))
             {
-                target = _evading;
+                target = _evadeTarget;
             }
-            _evading = null;
+            _evadeTarget = null;
             _evadeTime = 0;
             _isEvadingHits = false;
             return target;
         }
 
         // We're not evading, just return right now.
-        if (AiState is not (AiState.Evading or AiState.EvadingNoShooting) || (_evading == null))
+        if (AiState is not (AiState.Evading or AiState.EvadingNoShooting) || (_evadeTarget == null))
         {
             return null;
         }
 
         // _standard.Evade reports when the evasion is finished. Until then the ship stays in the
         // evading state and has no target.
-        if (!_standard.Evade(_evadeTime, _evading))
+        if (!_standard.Evade(_evadeTime, _evadeTarget))
         {
             return null;
         }
@@ -268,11 +268,11 @@ public class CombatShipBehavior(StandardShipBehaviors standardBehaviors)
         AiState = _prevAiState;
         _prevAiState = AiState.Nothing;
 
-        if ((_evading.Status.Faction != _standard.Ship.Status.Faction) && (_evading.Status.Faction != ShipFaction.Neutral) && (_standard.Ship.ShipConfiguration.Guns.Count > 0))
+        if ((_evadeTarget.Status.Faction != _standard.Ship.Status.Faction) && (_evadeTarget.Status.Faction != ShipFaction.Neutral) && (_standard.Ship.ShipConfiguration.Guns.Count > 0))
         {
-            target = _evading;
+            target = _evadeTarget;
         }
-        _evading = null;
+        _evadeTarget = null;
         _evadeTime = 0;
         _isEvadingHits = false;
         return target;
