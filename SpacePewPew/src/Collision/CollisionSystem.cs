@@ -62,13 +62,13 @@ public class CollisionSystem
 
         // The anchor is a fraction of the size. For example, anchor (0.5, 0.5) on a 32x32 shape
         // puts the pivot at (16, 16).
-        var halfSize = new Vector2(anchor.X * size.X, anchor.Y * size.Y);
+        var anchorOffset = new Vector2(anchor.X * size.X, anchor.Y * size.Y);
 
         // Y is mirrored against the shape height, so a vertex at Y 0 lands at Y equal to size.Y.
         // This moves the shape's top-down Y values into the Y-up space that positions use.
         vertexPoint.Y = -vertexPoint.Y + size.Y;
-        vertexPoint.X -= halfSize.X;
-        vertexPoint.Y -= halfSize.Y;
+        vertexPoint.X -= anchorOffset.X;
+        vertexPoint.Y -= anchorOffset.Y;
         vertexPoint.X *= scale.X;
         vertexPoint.Y *= scale.Y;
 
@@ -222,18 +222,18 @@ public class CollisionSystem
                     // When one projection lies inside the other, the distance to the nearer end is
                     // added so the push takes the containing shape out past that end. The normal
                     // is flipped when the minimum end is the nearer one.
-                    float minDistance = (a2 - b2).Abs();
-                    float maxDistance = (a1 - b1).Abs();
+                    float maxDistance = (a2 - b2).Abs();
+                    float minDistance = (a1 - b1).Abs();
 
-                    if (minDistance > maxDistance)
+                    if (maxDistance > minDistance)
                     {
                         normal = Vector2.Negate(normal);
 
-                        distance += maxDistance;
+                        distance += minDistance;
                     }
                     else
                     {
-                        distance += minDistance;
+                        distance += maxDistance;
                     }
                 }
 
@@ -431,33 +431,33 @@ public class CollisionSystem
         {
             (CollisionComponent collider, CollisionComponent collidee) = broadPhase[i];
 
-            CollisionPolygon[] colliderPoly = GorgonArrayPool<CollisionPolygon>.SharedTiny.Rent(collider.Shape.Count);
-            CollisionPolygon[] collideePoly = GorgonArrayPool<CollisionPolygon>.SharedTiny.Rent(collidee.Shape.Count);
+            CollisionPolygon[] colliderPolys = GorgonArrayPool<CollisionPolygon>.SharedTiny.Rent(collider.Shape.Count);
+            CollisionPolygon[] collideePolys = GorgonArrayPool<CollisionPolygon>.SharedTiny.Rent(collidee.Shape.Count);
 
             // These are world positions, passed to Sat only to pick the sign of the separation
             // vector.
             Vector2 colliderPos = collider.Entity.Transform.Position.ToVector2();
             Vector2 collideePos = collidee.Entity.Transform.Position.ToVector2();
 
-            TransformPoly(collider, colliderPoly, renderSize);
-            TransformPoly(collidee, collideePoly, renderSize);
+            TransformPoly(collider, colliderPolys, renderSize);
+            TransformPoly(collidee, collideePolys, renderSize);
 
             // Compute the SAT over all of the shapes in the collision component.
             for (var k = 0; k < collider.Shape.Count; ++k)
             {
                 for (var l = 0; l < collidee.Shape.Count; ++l)
                 {
-                    CollisionPolygon colliderPolys = colliderPoly[k];
-                    CollisionPolygon collideePolys = collideePoly[l];
+                    CollisionPolygon colliderPoly = colliderPolys[k];
+                    CollisionPolygon collideePoly = collideePolys[l];
 
                     // Every shape pair that intersects adds its own entry, so one pair of entities
                     // can show up several times in the results.
-                    if (ReferenceEquals(colliderPolys, collideePolys))
+                    if (ReferenceEquals(colliderPoly, collideePoly))
                     {
                         continue;
                     }
 
-                    (bool intersects, Vector2 vector) result = Sat(colliderPolys, collideePolys, colliderPos, collideePos);
+                    (bool intersects, Vector2 vector) result = Sat(colliderPoly, collideePoly, colliderPos, collideePos);
 
                     if (result.intersects)
                     {
@@ -468,8 +468,8 @@ public class CollisionSystem
 
             // The arrays go back to the pool at the end of each pair. Nothing keeps the
             // transformed polygons between pairs.
-            GorgonArrayPool<CollisionPolygon>.SharedTiny.Return(collideePoly, false);
-            GorgonArrayPool<CollisionPolygon>.SharedTiny.Return(colliderPoly, false);
+            GorgonArrayPool<CollisionPolygon>.SharedTiny.Return(collideePolys, false);
+            GorgonArrayPool<CollisionPolygon>.SharedTiny.Return(colliderPolys, false);
 
             return localList;
         }
