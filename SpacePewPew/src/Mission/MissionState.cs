@@ -65,8 +65,8 @@ public class MissionState(Ship entity)
         // The index is read before Add, so it is the new entry's position in its own list. A step
         // stores its kind plus that index.
         int index = _gotoRegions.Count;
-        _gotoRegions.Add(new ValueTuple<RectangleF, Vector2?>(region, offset));
-        _missionSteps.Add(new ValueTuple<MissionAiState, int>(MissionAiState.Goto, index));
+        _gotoRegions.Add((region, offset));
+        _missionSteps.Add((MissionAiState.Goto, index));
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ public class MissionState(Ship entity)
     {
         int index = _waitTimes.Count;
         _waitTimes.Add(time);
-        _missionSteps.Add(new ValueTuple<MissionAiState, int>(MissionAiState.Wait, index));
+        _missionSteps.Add((MissionAiState.Wait, index));
     }
 
     /// <summary>
@@ -88,14 +88,14 @@ public class MissionState(Ship entity)
     public void AddWaitAt(RectangleF region, float seconds)
     {
         int index = _waitAtRegions.Count;
-        _waitAtRegions.Add(new ValueTuple<RectangleF, float>(region, seconds));
-        _missionSteps.Add(new ValueTuple<MissionAiState, int>(MissionAiState.WaitAt, index));
+        _waitAtRegions.Add((region, seconds));
+        _missionSteps.Add((MissionAiState.WaitAt, index));
     }
 
     /// <summary>
     /// Function to add a step to stop waiting.
     /// </summary>
-    public void AddStopWaiting() => _missionSteps.Add(new ValueTuple<MissionAiState, int>(MissionAiState.StopWaiting, -1));
+    public void AddStopWaiting() => _missionSteps.Add((MissionAiState.StopWaiting, -1));
 
     /// <summary>
     /// Function to progress to the next mission step.
@@ -126,9 +126,7 @@ public class MissionState(Ship entity)
             case MissionAiState.Wait:
                 // Wait reads from _waitTimes while WaitAt reads from _waitAtRegions. The step's
                 // index is only valid for the list of its own kind.
-                float secs = _waitTimes[index];
-
-                if (standard.WaitForSeconds(secs))
+                if (standard.WaitForSeconds(_waitTimes[index]))
                 {
                     _index++;
                 }
