@@ -427,7 +427,7 @@ public class CollisionSystem
         List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> LocalInit() => new();
 
         // Narrow the focus to just the entities that we need.
-        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> LocalBody(int i, ParallelLoopState? e, List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> localList)
+        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> LocalBody(int i, ParallelLoopState? loopState, List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> localList)
         {
             (CollisionComponent collider, CollisionComponent collidee) = broadPhase[i];
 
