@@ -21,7 +21,7 @@ public class CollisionTests
         string[] broad = host.PewPew.CollisionSystem.Scan(host.Map.AabbColliders, view, true).Select(item => $"{item.colliderEntity.Name}-{item.collideeEntity.Name}").ToArray();
         (Vector2, Vector2)[] narrow = host.PewPew.CollisionSystem.Scan(host.Map.AabbColliders, view, false)
                                           .Where(item => item.colliderEntity == defender || item.collideeEntity == defender)
-                                          .Select(item => (item.minSeperationVector, (item.colliderEntity.Transform.Position - item.collideeEntity.Transform.Position).ToVector2()))
+                                          .Select(item => (item.minSeparationVector, (item.colliderEntity.Transform.Position - item.collideeEntity.Transform.Position).ToVector2()))
                                           .ToArray();
         return (broad, narrow);
     }

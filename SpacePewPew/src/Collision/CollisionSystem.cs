@@ -16,7 +16,7 @@ namespace SpacePewPew.Collision;
 public class CollisionSystem
 {
     // Collision resolution results for each frame
-    private readonly List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> _result = new ();
+    private readonly List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> _result = new ();
 
     // Limits the number of threads used by the parallel narrow phase.
     private readonly ParallelOptions _parallelOpts = new ()
@@ -166,7 +166,7 @@ public class CollisionSystem
     /// <param name="poly1">Second polygon to test collision.</param>                                                          
     /// <param name="poly0Location">Location to use for the first polygon.</param>                                             
     /// <param name="poly1Location">Location to use for the second polygon.</param>      
-    /// <returns>True if the polygons intersect, false if they don't. Also the smallest seperation vector needed to move 1 of the polygons away from the other.</returns>
+    /// <returns>True if the polygons intersect, false if they don't. Also the smallest separation vector needed to move 1 of the polygons away from the other.</returns>
     private static (bool intersects, Vector2 vector) Sat(CollisionPolygon poly0, CollisionPolygon poly1, Vector2 poly0Location, Vector2 poly1Location)
     {
         // The edges of both polygons are tested as axes. A single axis with no overlap proves the
@@ -372,7 +372,7 @@ public class CollisionSystem
     /// <param name="renderSize">Current render size.</param>
     /// <param name="broadPhaseOnly">True to only use the broadphase collision, false to include narrowphase collision as well.</param>
     /// <returns>The pairs of colliding entities, and the minimum separation vector for each pair.</returns>
-    public IReadOnlyList<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> Scan(IReadOnlyList<IAabbEntity> entities,
+    public IReadOnlyList<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> Scan(IReadOnlyList<IAabbEntity> entities,
                                                                                                            Vector2 renderSize,
                                                                                                            bool broadPhaseOnly)
     {
@@ -386,7 +386,7 @@ public class CollisionSystem
             GorgonArrayPool<(CollisionComponent, CollisionComponent)>.SharedTiny.Return(broadPhase, false);
             // An empty array is returned here instead of _result. Either way the caller sees no
             // pairs.
-            return Array.Empty<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)>();
+            return Array.Empty<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)>();
         }
 
         if (broadPhaseOnly)
@@ -424,10 +424,10 @@ public class CollisionSystem
         return _result;
 
         // Create the local work list for a thread.
-        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> LocalInit() => new();
+        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> LocalInit() => new();
 
         // Narrow the focus to just the entities that we need.
-        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> LocalBody(int i, ParallelLoopState? loopState, List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> localList)
+        List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> LocalBody(int i, ParallelLoopState? loopState, List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> localList)
         {
             (CollisionComponent collider, CollisionComponent collidee) = broadPhase[i];
 
@@ -475,7 +475,7 @@ public class CollisionSystem
         }
 
         // Push local work into result set.
-        void LocalResult(List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeperationVector)> localList)
+        void LocalResult(List<(Entity colliderEntity, Entity collideeEntity, Vector2 minSeparationVector)> localList)
         {
             lock (_sync)
             {

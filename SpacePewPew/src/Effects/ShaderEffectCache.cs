@@ -60,7 +60,7 @@ internal class ShaderEffectCache
         // Need to construct the shader manually, then we initialize it directly.
         if (shaderType is null)
         {
-            throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"The effect type '{data.Name}' was not found.");
+            throw new GorgonException(GorgonResult.CannotCreate, $"The effect type '{data.Name}' was not found.");
         }
 
         // This will execute the type constructor.
@@ -70,7 +70,7 @@ internal class ShaderEffectCache
         // own error.
         if (result is null)
         {
-            throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"Cannot create an instance of the effect type '{shaderType.FullName}'.");
+            throw new GorgonException(GorgonResult.CannotCreate, $"Cannot create an instance of the effect type '{shaderType.FullName}'.");
         }
 
         return result;
@@ -95,7 +95,7 @@ internal class ShaderEffectCache
         // Need to construct the shader manually, then we initialize it directly.
         if (shaderType is null)
         {
-            throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"The effect type '{data.Name}' was not found.");
+            throw new GorgonException(GorgonResult.CannotCreate, $"The effect type '{data.Name}' was not found.");
         }
 
         // This will execute the type constructor.
@@ -103,7 +103,7 @@ internal class ShaderEffectCache
 
         if (result is null)
         {
-            throw new GorgonException(Gorgon.Core.GorgonResult.CannotCreate, $"Cannot create an instance of the effect type '{shaderType.FullName}'.");
+            throw new GorgonException(GorgonResult.CannotCreate, $"Cannot create an instance of the effect type '{shaderType.FullName}'.");
         }
 
         return result;

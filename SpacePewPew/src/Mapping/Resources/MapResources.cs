@@ -15,7 +15,7 @@ using PRes = SpacePewPew.Properties.Resources;
 namespace SpacePewPew.Mapping.Resources;
 
 /// <summary>
-/// Contains all the resources needed by a <see cref="GameMap"/> object.
+/// Contains all the resources needed by a <see cref="Map"/> object.
 /// </summary>
 public sealed class MapResources
     : IMapResources
